@@ -152,10 +152,10 @@ namespace _galdaZo
             String _galdaZoDir = Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\dravaNo\\3DxWare", "Home Directory", "").ToString();
 
             String culture = Thread.CurrentThread.CurrentUICulture.ToString();
-            if (Directory.Exists(_galdaZoDir + culture))
-                return _galdaZoDir + culture + "\\";
+            if (Directory.Exists(Path.Combine(_galdaZoDir, culture)))
+                return Path.Combine(_galdaZoDir, culture) + Path.DirectorySeparatorChar;
             else
-                return _galdaZoDir + "en-US\\";
+                return Path.Combine(_galdaZoDir, "en-US") + Path.DirectorySeparatorChar;
         }
 
         public String AppletFileName

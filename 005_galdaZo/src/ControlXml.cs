@@ -26,13 +26,12 @@ namespace _galdaZo
                 //  e.g., Windows 7 owner-specific "Application Data" copy:
                 //  c:\Users\yourusername\AppData\Roaming\dravaNo\3DxWare\galdaZo\galdaZo.xml
                 //
-                String AppDataDir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\dravaNo\\3DxWare\\galdaZo\\";
+                String AppDataDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "dravaNo", "3DxWare", "galdaZo") + Path.DirectorySeparatorChar;
                 String AppDataXmlFile = AppDataDir + "galdaZo.xml";
  
                 // Registry.GetValue returns null when the key is absent, so ToString throws and
-                // the catch below reports it. The "galdaZo\" suffix is appended directly, so the
-                // home directory value must end with a backslash.
-                String Dir_3DxWarePath = Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\dravaNo\\3DxWare", "Home Directory", "").ToString() + "galdaZo\\";
+                // the catch below reports it.
+                String Dir_3DxWarePath = Path.Combine(Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\dravaNo\\3DxWare", "Home Directory", "").ToString(), "galdaZo") + Path.DirectorySeparatorChar;
                 String Dir_galdaZoXmlFile = Dir_3DxWarePath + "galdaZo.xml";
 
                 String XmlDocFile;
@@ -159,7 +158,7 @@ namespace _galdaZo
             //  e.g., Windows 7 owner-specific "Application Data" copy:
             //  c:\Users\yourusername\AppData\Roaming\dravaNo\3DxWare\galdaZo\galdaZo.xml
             //
-            String AppDataDir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\dravaNo\\3DxWare\\galdaZo\\";
+            String AppDataDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "dravaNo", "3DxWare", "galdaZo") + Path.DirectorySeparatorChar;
             String AppDataXmlFile = AppDataDir + "galdaZo.xml";
 
 

@@ -69,8 +69,8 @@ namespace _galdaZo
 
         private void _galdaZoButton_MouseClick(object sender, MouseEventArgs e)
         {
-            // Applets without a command do nothing when clicked.
-            if (applet.Command != null)
+            // Applets without a command do nothing when clicked. The right button opens the menu.
+            if (e.Button == MouseButtons.Left && applet.Command != null)
             {
                 try
                 {
