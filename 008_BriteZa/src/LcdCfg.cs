@@ -201,7 +201,7 @@ namespace briteza
       }
     }
 
-    public enum ButtonStyle { IconsOnly = 0, TextOnly = 1, IconsAndText = 2 };
+    public enum ButtonStyle { IconsOnly = 0, TextOnly = 1, IconsAndText = 2, None = IconsOnly };
     public enum TextSize { Small = 0, Large = 1 };
 
     public class LayoutData
@@ -853,15 +853,15 @@ namespace briteza
     {
       // Construct config directory path
       lcdcfgpath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-      lcdcfgpath += "\\dravaNo";
+      lcdcfgpath = Path.Combine(lcdcfgpath, "dravaNo");
       // The non-short-circuit & means Directory.Exists is always checked. Each level is created
       // only when create is true.
       if ((!Directory.Exists(lcdcfgpath)) & create)
         System.IO.Directory.CreateDirectory(lcdcfgpath);
-      lcdcfgpath += "\\obviRoWare";
+      lcdcfgpath = Path.Combine(lcdcfgpath, "obviRoWare");
       if ((!Directory.Exists(lcdcfgpath)) & create)
         System.IO.Directory.CreateDirectory(lcdcfgpath);
-      lcdcfgpath += "\\Cfg";
+      lcdcfgpath = Path.Combine(lcdcfgpath, "Cfg");
       if ((!Directory.Exists(lcdcfgpath)) & create)
         System.IO.Directory.CreateDirectory(lcdcfgpath);
 
@@ -989,7 +989,7 @@ namespace briteza
         m_lcdcfgfilename = "lcdcfg.xml";
 
         // Setting CfgReader reads the file once right away, before the watcher starts.
-        m_lcdCfg.CfgReader = new briteza.LcdCfg.XmlReader(m_lcdcfgpath + "\\" + m_lcdcfgfilename);
+        m_lcdCfg.CfgReader = new briteza.LcdCfg.XmlReader(Path.Combine(m_lcdcfgpath, m_lcdcfgfilename));
 
         // The constructor throws if the directory could not be created, because GetDir's result is
         // not checked.

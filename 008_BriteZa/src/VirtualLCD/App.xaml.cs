@@ -161,7 +161,7 @@ namespace BriteZa.VirtualLCD
                 DeleteCorruptedUserSettings();
 
                 LcdcfgObserver = new briteza.LcdCfg.Observer();
-                ProfileObserver = new BriteZa.VirtualLCD.ProfileManager();
+                ProfileObserver = new ProfileManager();
 
                 // Create the startup window
                 this.MainWindow = new MainWindow();

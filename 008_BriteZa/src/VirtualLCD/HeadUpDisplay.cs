@@ -53,6 +53,11 @@ namespace BriteZa.VirtualLCD
             this.Height = p.Y;
 
             this.AddHandler(Window.LoadedEvent, new RoutedEventHandler(HeadUpDisplay_Loaded), true);
+            this.MouseLeftButtonDown += HeadUpDisplay_MouseLeftButtonDown;
+            this.MouseMove += HeadUpDisplay_MouseMove;
+            this.MouseLeftButtonUp += HeadUpDisplay_MouseLeftButtonUp;
+            this.MouseRightButtonUp += HeadUpDisplay_MouseRightButtonUp;
+            this.Closing += HeadUpDisplay_Closing;
         }
 
         protected HeadUpDisplay(int pid)

@@ -171,9 +171,18 @@ namespace BriteZa.VirtualLCD
 
                 this.UpdateKeyState(sp3);
                 var chanell = this.GetKeyDown();
+                // A key that went down is written as its press frames followed by its release
+                // frames, as a content change writes its zoom frames.
+                if (!this.IsEmpty() && chanell != null)
+                {
+                    this.timer.Stop();
+                    this.WriteTo(this.stream = new MemoryStream(),
+                        this.CreateButtonPressAnimation(chanell, true).Concat(this.CreateButtonPressAnimation(chanell, false)).ToArray());
+                    this.WriteFile();
+                }
                 // A changed layout is only rendered once there is something to show; an empty
                 // display writes no file.
-                if (!this.IsEmpty() && layoutChanged)
+                else if (!this.IsEmpty() && layoutChanged)
                 {
                     this.timer.Stop();
                     this.WriteTo(this.stream = new MemoryStream(), this.RenderWindow());
