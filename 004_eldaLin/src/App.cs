@@ -94,6 +94,10 @@ namespace _eldaLin
                     {
                         action = ActionType.Hide;
                     }
+                    if ( strParam.Contains( "toggle" ) )
+                    {
+                        action = ActionType.Toggle;
+                    }
                 }
             }
 
