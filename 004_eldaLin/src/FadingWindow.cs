@@ -132,7 +132,7 @@ namespace _eldaLin
         /// <summary>
         /// is called when the fade in procedure has been completed
         /// </summary>
-        public virtual void FadeInCompleted( EventArgs e )
+        protected virtual void FadeInCompleted( EventArgs e )
         {
         }
 
@@ -228,7 +228,7 @@ namespace _eldaLin
         /// <summary>
         /// is called when the fade out procedure has been completed
         /// </summary>
-        public virtual void FadeOutCompleted( EventArgs e )
+        protected virtual void FadeOutCompleted( EventArgs e )
         {
         }
 

@@ -1,4 +1,5 @@
 using System.Timers;
+using _eldaLin;
 
 namespace briteza
 {
@@ -15,6 +16,8 @@ namespace briteza
         {
             m_timer.AutoReset = false;
             m_timer.Elapsed += timer_Elapsed;
+            // Click to dismiss. The handler's name hides the event's, so the event is reached through base.
+            base.MouseLeftButtonUp += MouseLeftButtonUp;
         }
 
         /// <summary>
