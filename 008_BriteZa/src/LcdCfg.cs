@@ -979,6 +979,15 @@ namespace briteza
 
       #region lifecycle
       public Observer()
+        : this("lcdcfg.xml")
+      {
+      }
+
+      /// <summary>
+      /// Watches another file of the config directory; a derived observer reads it through Open
+      /// and Read.
+      /// </summary>
+      protected Observer(string filename)
       {
         m_timer = new System.Timers.Timer(50);
         // Fires only once per Start. Each retry is armed again from the Changed handler.
@@ -986,10 +995,10 @@ namespace briteza
         m_timer.Elapsed += timer_Elapsed;
 
         GetDir(ref m_lcdcfgpath);
-        m_lcdcfgfilename = "lcdcfg.xml";
+        m_lcdcfgfilename = filename;
 
-        // Setting CfgReader reads the file once right away, before the watcher starts.
-        m_lcdCfg.CfgReader = new briteza.LcdCfg.XmlReader(Path.Combine(m_lcdcfgpath, m_lcdcfgfilename));
+        // Reads the file once right away, before the watcher starts.
+        Open(Path.Combine(m_lcdcfgpath, m_lcdcfgfilename));
 
         // The constructor throws if the directory could not be created, because GetDir's result is
         // not checked.
@@ -1016,7 +1025,7 @@ namespace briteza
         try
         {
           // (re-)read configuration file
-          m_lcdCfg.Read();
+          Read();
         }
         catch (Exception)
         {
@@ -1024,6 +1033,17 @@ namespace briteza
           // 50 ms.
           m_timer.Start();
         }
+      }
+
+      /// <summary>Setting CfgReader reads the file at once.</summary>
+      protected virtual void Open(string file)
+      {
+        m_lcdCfg.CfgReader = new briteza.LcdCfg.XmlReader(file);
+      }
+
+      protected virtual void Read()
+      {
+        m_lcdCfg.Read();
       }
 
       private void timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
