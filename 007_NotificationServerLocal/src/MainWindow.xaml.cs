@@ -549,7 +549,7 @@ namespace NotificationServer_Local
 
             Placeholders ph = new Placeholders();
 
-            ph.Add("{3DxFlashDir}", ph.Translate("{3DxWinCoreDir}") + @"..\..\3DxFlash");
+            ph.Add("{3DxFlashDir}", ph.Translate("{obviRoWinCoreDir}") + @"..\..\3DxFlash");
 
             Destination = ph.Translate(Destination);
             WebFile = ph.Translate(WebFile);
