@@ -1809,9 +1809,9 @@ namespace _3DDemo
         {
             if (sender == menuItemCube)
             {
-                // The mask keeps the upper 16 bits (ghost and record) and clears the model bits.
-                // The teapot has model bits zero, so it only needs the mask.
-                oglDrawFlag &= MODEL_FLAG_MASK;
+                // The mask keeps the ghost bit and clears the model bits and, as the menu shows,
+                // the record bit. The teapot has model bits zero, so it only needs the mask.
+                oglDrawFlag &= MODEL_FLAG_MASK & ~RECORD_FLAG;
                 oglDrawFlag|= CUBE_MODEL_FLAG;
 
                 menuItemCube.Checked = true;
@@ -1842,7 +1842,7 @@ namespace _3DDemo
             }
             else
             {
-                oglDrawFlag &= MODEL_FLAG_MASK;
+                oglDrawFlag &= MODEL_FLAG_MASK & ~RECORD_FLAG;
 
                 menuItemCube.Checked = false;
                 menuItemTeapot.Checked = true;
