@@ -40,7 +40,6 @@ namespace _3Dx
         private static readonly Queue<MagellanEvent> pending = new Queue<MagellanEvent>();
         private static MotionData allowed = MotionData.AllActive;
         private static IntPtr window;
-        private static Thread replay;
 
         public static uint InitDevice(string title, uint hwnd)
         {
@@ -49,8 +48,8 @@ namespace _3Dx
             if (!string.IsNullOrEmpty(file) && File.Exists(file))
             {
                 string[] lines = File.ReadAllLines(file);
-                replay = new Thread(() => Replay(lines)) { IsBackground = true };
-                replay.Start();
+                IntPtr target = window;
+                new Thread(() => Replay(lines, target)) { IsBackground = true }.Start();
             }
             return 1;
         }
@@ -134,12 +133,15 @@ namespace _3Dx
             return frame;
         }
 
-        private static void Replay(string[] lines)
+        /// <summary>Replays the lines to the window until the device is closed or opened on another window.</summary>
+        private static void Replay(string[] lines, IntPtr target)
         {
             foreach (string line in lines)
             {
                 string[] words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-                if (words.Length == 0 || window == IntPtr.Zero)
+                if (window != target)
+                    return;
+                if (words.Length == 0)
                     continue;
                 var e = new MagellanEvent();
                 switch (words[0])
@@ -163,7 +165,14 @@ namespace _3Dx
                 }
                 lock (pending)
                     pending.Enqueue(e);
-                Post(window);
+                try
+                {
+                    Post(target);
+                }
+                catch (Exception)
+                {
+                    return; // the window is gone
+                }
                 Thread.Sleep(10);
             }
         }
