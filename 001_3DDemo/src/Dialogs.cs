@@ -40,12 +40,11 @@ namespace _3DDemo
             ClientSize = new Size(420, 260);
             message.Dock = DockStyle.Top;
             message.Height = 60;
-            var pictures = new FlowLayoutPanel { Dock = DockStyle.Fill };
-            foreach (string name in new[] { goodImage, badImage })
-                pictures.Controls.Add(new PictureBox { Size = new Size(160, 120), SizeMode = PictureBoxSizeMode.Zoom, Name = name,
-                    Image = new Bitmap(Assembly.GetExecutingAssembly().GetManifestResourceStream(name)) });
-            Controls.Add(pictures);
-            pictures.BringToFront();
+            string[] names = { goodImage, badImage };
+            for (int i = 0; i < 2; i++)
+                using (var picture = new Bitmap(Assembly.GetExecutingAssembly().GetManifestResourceStream(names[i])))
+                    // A 32-bit copy: some GDI+ implementations draw no 24-bit picture in a window.
+                    Controls.Add(new PictureBox { Location = new Point(40 + 190 * i, 70), Size = new Size(160, 120), Name = names[i], Image = new Bitmap(picture) });
         }
     }
 

@@ -91,7 +91,7 @@ namespace Tests.Trainer
                 t.Click("buttonNext");
                 Assert.True(Trainer.Pump(() => t.Dialogs.Count > 0, 8000));
                 var hint = Assert.IsType<BadMotionForm>(t.Dialogs.Single());
-                var names = hint.Controls.OfType<FlowLayoutPanel>().SelectMany(p => p.Controls.OfType<PictureBox>()).Select(p => p.Name).ToArray();
+                var names = hint.Controls.OfType<PictureBox>().Select(p => p.Name).ToArray();
                 Assert.EndsWith("_more_panUD.jpg", names[0]);
                 Assert.EndsWith("_less_panLR.jpg", names[1]);
                 Assert.StartsWith("_3DDemo.AlertBitmaps.", names[0]);
