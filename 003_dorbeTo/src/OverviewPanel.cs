@@ -483,8 +483,8 @@ namespace _dorbeTo
             if (!Receiver.IsUR)
             {
                 _deviceTypeToBePaired = Receiver.Type == ReceiverType.SMW
-                    ? DeviceType.SpaceMouseWireless
-                    : DeviceType.SpaceMousePro;
+                    ? DeviceType.SMW
+                    : DeviceType.SMPW;
 
                 _pairingPanel = new PairingPanel(_deviceTypeToBePaired);
                 _pairingPanel.ShowDialog(this);
@@ -569,6 +569,7 @@ namespace _dorbeTo
 
         public void ShowPairingPanel(Form owner, DeviceType deviceType)
         {
+            _deviceTypeToBePaired = deviceType;
             if (ExistsCableConnection(_deviceTypeToBePaired))
             {
                 _alertCable = new AlertPanel(this);
@@ -607,7 +608,6 @@ namespace _dorbeTo
             // return is checked for a new slot.
             _expectReconnecting = Receiver.IsUR;
 
-            _deviceTypeToBePaired = deviceType;
             _pairingPanel = new PairingPanel(deviceType);
             _pairingPanel.ShowDialog(owner);
         }
