@@ -69,13 +69,28 @@ namespace _dorbeTo
         private static readonly List<Receiver> receivers = new List<Receiver>();
         private static readonly List<Interface> present = new List<Interface>();
         private static readonly Dictionary<IntPtr, object> handles = new Dictionary<IntPtr, object>();
-        private static readonly string scenario = Environment.GetEnvironmentVariable("DORBETO_SCENARIO");
+        private static string scenario;
+        private static int generation;
         private static int nextHandle = 0x100, nextInst = 1;
         internal static IntPtr NotifyWindow;
         private static System.Threading.Timer movement;
 
         static ReceiverBus()
         {
+            movement = new System.Threading.Timer(_ => Move(), null, 250, 250);
+            Load(Environment.GetEnvironmentVariable("DORBETO_SCENARIO"));
+        }
+
+        /// <summary>Lays out the bus of the scenario file anew.</summary>
+        internal static void Load(string file)
+        {
+            lock (sync)
+            {
+                scenario = file;
+                generation++;
+                receivers.Clear();
+                present.Clear();
+            }
             if (string.IsNullOrEmpty(scenario) || !File.Exists(scenario))
                 return;
             Receiver last = null;
@@ -101,11 +116,11 @@ namespace _dorbeTo
                         break;
                     case "at":
                         string[] statement = w;
-                        After(int.Parse(w[1]), () => At(statement));
+                        int current = generation;
+                        After(int.Parse(w[1]), () => { if (current == generation) At(statement); });
                         break;
                 }
             }
-            movement = new System.Threading.Timer(_ => Move(), null, 250, 250);
         }
 
         private static DeviceType Type(string name)

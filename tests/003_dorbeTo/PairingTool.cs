@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using _dorbeTo;
+
+namespace Tests.Pairing
+{
+    /// <summary>Runs the pairing tool's OverviewPanel on a simulated receiver bus, and acts on the panels it shows.</summary>
+    public sealed class PairingTool : IDisposable
+    {
+        public readonly OverviewPanel Overview;
+        public readonly List<Form> Shown = new List<Form>();
+        /// <summary>The texts of the alerts shown, in order.</summary>
+        public readonly List<string> Alerts = new List<string>();
+        /// <summary>Called once for each modal panel that opens; by default it closes alerts with OK.</summary>
+        public Action<Form> OnPanel = f => { if (f is AlertPanel) f.DialogResult = DialogResult.OK; };
+        /// <summary>When an open panel meets it, the panel is kept in Reached and every modal panel is closed.</summary>
+        public Func<Form, bool> Goal = f => false;
+        public Form Reached;
+        /// <summary>Called on every tick, also while panels are shown modally.</summary>
+        public Action Tick = () => { };
+        readonly System.Windows.Forms.Timer watcher = new System.Windows.Forms.Timer { Interval = 50 };
+
+        public PairingTool(params string[] scenario)
+        {
+            string file = Path.Combine(TestEnv.Root, Guid.NewGuid() + ".txt");
+            File.WriteAllLines(file, scenario);
+            Environment.SetEnvironmentVariable("DORBETO_SCENARIO", file);
+            typeof(OverviewPanel).Assembly.GetType("_dorbeTo.ReceiverBus").GetMethod("Load", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { file });
+            typeof(OverviewPanel).GetProperty("Instance").SetValue(null, null);
+            watcher.Tick += (s, e) =>
+            {
+                Tick();
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && !Shown.Contains(f)).ToList())
+                {
+                    Shown.Add(f);
+                    if (f is AlertPanel)
+                        Alerts.Add(f.Controls.OfType<Label>().Single().Text);
+                    OnPanel(f);
+                }
+                Form goal = Reached == null ? Application.OpenForms.Cast<Form>().FirstOrDefault(Goal) : null;
+                if (goal != null)
+                {
+                    Reached = goal;
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).Reverse().ToList())
+                        f.Close();
+                }
+            };
+            watcher.Start();
+            var devices = new List<DevicePathEx>();
+            DevicePathEx.EnumerateDevices(devices);
+            Overview = new OverviewPanel(devices);
+            Overview.Show();
+            Pump(() => false, 300);
+        }
+
+        public static T Get<T>(object form, string field) =>
+            (T)form.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+
+        public static void Call(object target, string method, params object[] args) =>
+            target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
+
+        /// <summary>Clicks the button once the current event is done, as a user would.</summary>
+        public static void Click(Form form, Button button) => form.BeginInvoke(new Action(() => button.PerformClick()));
+
+        public IEnumerable<DevicePanel> Tiles => Overview.Controls.OfType<DevicePanel>();
+
+        public static bool Pump(Func<bool> until, int ms)
+        {
+            var end = DateTime.Now.AddMilliseconds(ms);
+            while (DateTime.Now < end)
+            {
+                Application.DoEvents();
+                if (until())
+                    return true;
+                Thread.Sleep(10);
+            }
+            return until();
+        }
+
+        public void Dispose()
+        {
+            OnPanel = f => f.Close();
+            foreach (Form f in Application.OpenForms.Cast<Form>().Reverse().ToList())
+                f.Close();
+            watcher.Stop();
+        }
+    }
+}

@@ -1,0 +1,190 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using _dorbeTo;
+using Xunit;
+
+namespace Tests.Pairing
+{
+    /// <summary>The pairing tool's jobs, on the simulated receiver bus.</summary>
+    public class PairingToolTests
+    {
+        const string UR = "receiver UR 1.11";
+        const string Smw = "paired SMW 0001A2B3C4D5E6";
+        const string Mouse = "paired Euclid 0002B3C4D5E6F7";
+
+        public PairingToolTests() => TestEnv.EnglishUI();
+
+        [Fact]
+        public void UniversalReceiverShowsATileForEachPairedDevice()
+        {
+            using (var t = new PairingTool(UR, Smw, Mouse))
+            {
+                Assert.Equal("SMW Euclid", string.Join(" ", t.Tiles.Select(d => d.DeviceType)));
+                Assert.Equal("Paired devices: 2", PairingTool.Get<Label>(t.Overview, "PairedDevicesLbl").Text);
+                Assert.True(PairingTool.Get<Button>(t.Overview, "PairBtn").Enabled);
+                Assert.False(PairingTool.Get<Panel>(t.Overview, "AlertPnl").Visible);
+            }
+        }
+
+        [Fact]
+        public void FullUniversalReceiverShowsTheAlertBarAndDisablesAdding()
+        {
+            using (var t = new PairingTool("receiver UR 1.11 slots 2", Smw, Mouse))
+            {
+                Assert.True(PairingTool.Get<Panel>(t.Overview, "AlertPnl").Visible);
+                Assert.False(PairingTool.Get<Button>(t.Overview, "PairBtn").Enabled);
+            }
+        }
+
+        [Fact]
+        public void DedicatedReceiverShowsTheWelcomeScreenWithItsFirmware()
+        {
+            using (var t = new PairingTool("receiver SMPW 1.20", "paired SMPW 0001A2B3C4D5E6"))
+            {
+                Assert.Empty(t.Tiles);
+                Assert.Contains("Firmware 1.20", PairingTool.Get<RichTextBox>(t.Overview, "ReceiverInfoLbl").Text);
+                Assert.Equal("Continue", PairingTool.Get<Button>(t.Overview, "OverviewCloseBtn").Text);
+                Assert.Equal(ReceiverType.SMPW, t.Overview.Receiver.Type);
+            }
+        }
+
+        [Fact]
+        public void UnexpectedReceiverRemovalAlertsAndCloses()
+        {
+            using (var t = new PairingTool(UR, Smw, "at 800 unplug"))
+            {
+                Assert.True(PairingTool.Pump(() => t.Overview.IsDisposed, 8000));
+                Assert.Equal("The Universal Receiver was unplugged. The tool closes.", t.Alerts.Single());
+            }
+        }
+
+        [Fact]
+        public void ASecondReceiverRaisesTooManyReceiversUntilOneIsLeft()
+        {
+            using (var t = new PairingTool(UR, Smw, "at 500 plug SMW 1.20", "at 2500 unplug SMW"))
+            {
+                t.OnPanel = f => { };
+                Assert.True(PairingTool.Pump(() => t.Shown.Count == 1, 8000));
+                var alert = t.Shown.Single();
+                Assert.Equal("More than one receiver is plugged in. Unplug all but one.", t.Alerts.Single());
+                Assert.True(PairingTool.Pump(() => !alert.Visible, 8000));
+                Assert.False(t.Overview.IsDisposed);
+            }
+        }
+
+        [Fact]
+        public void DeletingAPairingFreesTheSlotAndRebuildsTheTiles()
+        {
+            using (var t = new PairingTool(UR, Smw, Mouse))
+            {
+                var tile = t.Tiles.Single(d => d.DeviceType == DeviceType.SMW);
+                PairingTool.Get<Button>(tile, "DeleteBtn").PerformClick();
+                Assert.True(PairingTool.Pump(() => t.Tiles.Count() == 1, 8000));
+                Assert.Equal(DeviceType.Euclid, t.Tiles.Single().DeviceType);
+                Assert.Equal(1, t.Overview.Receiver.ConnectedDevices.Single().SlotIndex);
+            }
+        }
+
+        [Fact]
+        public void AddingAPairsTheChosenDeviceAndConfirmsThatItMoves()
+        {
+            using (var t = new PairingTool(UR, Smw, "waiting SMPW 0003C4D5E6F7A8"))
+            {
+                t.OnPanel = f =>
+                {
+                    if (f is DeviceSelectionPanel)
+                        f.BeginInvoke(new Action(() =>
+                        {
+                            f.Controls.OfType<DevicePanel>().Single(d => d.DeviceType == DeviceType.SMPW).SelectDevice();
+                            f.Controls.OfType<Button>().Single(b => b.Text == "Continue").PerformClick();
+                        }));
+                };
+                t.Goal = f => (f as PairingConfirmationPanel)?.Movement > 0;
+                PairingTool.Click(t.Overview, PairingTool.Get<Button>(t.Overview, "PairBtn"));
+                Assert.True(PairingTool.Pump(() => t.Reached != null, 15000));
+                Assert.Equal(new[] { typeof(DeviceSelectionPanel), typeof(PairingPanel), typeof(PairingConfirmationPanel) }, t.Shown.Select(f => f.GetType()));
+                Assert.Contains(t.Overview.Receiver.ConnectedDevices, d => d.Type == DeviceType.SMPW && d.SlotIndex == 1);
+            }
+        }
+
+        [Fact]
+        public void ACableConnectedDeviceIsNotPairedAndTheAlertSaysWhy()
+        {
+            using (var t = new PairingTool(UR, Smw, "cable SMPW"))
+            {
+                t.Overview.ShowPairingPanel(t.Overview, DeviceType.SMPW);
+                Assert.Equal("Your SpaceMouse Pro Wireless is connected by cable. Unplug the cable to pair it.", t.Alerts.Single());
+            }
+        }
+
+        [Fact]
+        public void DedicatedReceiverPairsThroughItsPacketsAndGivesUpAfterTheTimeout()
+        {
+            using (var t = new PairingTool("receiver SMW 1.20", Smw, "waiting SMW 0005E6F7A8B9C0"))
+            {
+                t.Goal = f => f is PairingConfirmationPanel;
+                PairingTool.Click(t.Overview, PairingTool.Get<Button>(t.Overview, "OverviewCloseBtn"));
+                Assert.True(PairingTool.Pump(() => t.Reached != null, 10000));
+            }
+            using (var t = new PairingTool("receiver SMW 1.20", Smw))
+            {
+                t.OnPanel = f =>
+                {
+                    if (f is PairingPanel)
+                        f.BeginInvoke(new Action(() =>
+                        {
+                            var timer = PairingTool.Get<Timer>(f, "timer");
+                            timer.Tag = 110;
+                        }));
+                };
+                t.Goal = f => f is PairingFailedPanel;
+                PairingTool.Click(t.Overview, PairingTool.Get<Button>(t.Overview, "OverviewCloseBtn"));
+                Assert.True(PairingTool.Pump(() => t.Reached != null, 10000));
+            }
+        }
+
+        [Fact]
+        public void OldFirmwareIsUpdatedBeforeASecondMousePairs()
+        {
+            using (var t = new PairingTool("receiver UR 1.03", Mouse, "waiting CMW 0004D5E6F7A8B9", "firmware 1.11"))
+            {
+                t.OnPanel = f =>
+                {
+                    if (f is DeviceUpdatePanel)
+                    {
+                        var continueBtn = PairingTool.Get<Button>(f, "ContinueBtn");
+                        continueBtn.EnabledChanged += (s, e) => { if (continueBtn.Enabled) PairingTool.Click(f, continueBtn); };
+                        PairingTool.Click(f, continueBtn);
+                    }
+                };
+                var percents = new System.Collections.Generic.HashSet<uint>();
+                t.Tick = () => percents.Add(t.Overview.Percent);
+                t.Goal = f => f is PairingConfirmationPanel;
+                t.Overview.BeginInvoke(new Action(() => t.Overview.ShowPairingPanel(t.Overview, DeviceType.Euclid)));
+                Assert.True(PairingTool.Pump(() => t.Reached != null, 30000));
+                var update = t.Shown.OfType<DeviceUpdatePanel>().Single();
+                Assert.True(percents.Count(p => p > 5 && p < 96) > 3);
+                Assert.Contains(100u, percents);
+                Assert.Equal("1.11", t.Overview.Receiver.VersionNumber);
+            }
+        }
+
+        [Fact]
+        public void CommandLineSetsAddDeviceUrOnlyAndLanguage()
+        {
+            try
+            {
+                CmdLineArgs.Parse(new[] { "/AddDevice", "-UROnly", "/LangID=1031" });
+                Assert.True(CmdLineArgs.AddDevice);
+                Assert.Equal(1031, CmdLineArgs.LangID);
+                Assert.False(new DevicePathEx(@"\\?\HID#VID_256F&PID_C62F&MI_00#7&1A2B&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}", 1).IsDR);
+            }
+            finally
+            {
+                CmdLineArgs.AddDevice = CmdLineArgs.UROnly = false;
+                CmdLineArgs.LangID = -1;
+            }
+        }
+    }
+}
