@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using BriteZa;
 using Xunit;
 
@@ -37,6 +39,20 @@ namespace Tests.BriteZa
                 Assert.Null(received.Image("v3dk_1"));
                 Assert.Equal(16, received.Image("v3dk_3").Height);
             }
+        }
+
+        [Fact]
+        public void ServerStateChangesAreHookedWhileTheProfileIsOpen()
+        {
+            // Mono's WindowsBase has no Dispatcher.Invoke(Action), so the event cannot be raised
+            // here; the hook from the server to the manager is what this checks.
+            var profile = new FocusAppProfile();
+            var manager = (ProfileManager)typeof(ProfileBase).GetProperty("ProfileManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(profile);
+            Func<Delegate> hooked = () => (Delegate)typeof(global::BriteZa.ProfileServer.Manager).GetField("StateChanged", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager.ProfileServer);
+            Assert.Equal("Server_StateChanged", hooked().GetInvocationList().Single().Method.Name);
+            var server = manager.ProfileServer;
+            profile.Dispose();
+            Assert.Null(typeof(global::BriteZa.ProfileServer.Manager).GetField("StateChanged", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server));
         }
     }
 }
