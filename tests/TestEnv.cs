@@ -44,6 +44,20 @@ namespace Tests
             return target;
         }
 
+        /// <summary>Runs the WinForms message loop until the condition holds or the time is up.</summary>
+        public static bool Pump(Func<bool> until, int ms)
+        {
+            var end = DateTime.Now.AddMilliseconds(ms);
+            while (DateTime.Now < end)
+            {
+                System.Windows.Forms.Application.DoEvents();
+                if (until())
+                    return true;
+                Thread.Sleep(10);
+            }
+            return until();
+        }
+
         public static void EnglishUI()
         {
             Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");

@@ -60,18 +60,7 @@ namespace Tests.Trainer
         public IEnumerable<Type> DialogTypes => Dialogs.Select(d => d.GetType());
 
         /// <summary>Runs the message loop until the condition holds or the time is up.</summary>
-        public static bool Pump(Func<bool> until, int ms)
-        {
-            var end = DateTime.Now.AddMilliseconds(ms);
-            while (DateTime.Now < end)
-            {
-                Application.DoEvents();
-                if (until())
-                    return true;
-                Thread.Sleep(10);
-            }
-            return until();
-        }
+        public static bool Pump(Func<bool> until, int ms) => TestEnv.Pump(until, ms);
 
         public void Dispose()
         {

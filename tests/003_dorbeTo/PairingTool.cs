@@ -69,18 +69,7 @@ namespace Tests.Pairing
 
         public IEnumerable<DevicePanel> Tiles => Overview.Controls.OfType<DevicePanel>();
 
-        public static bool Pump(Func<bool> until, int ms)
-        {
-            var end = DateTime.Now.AddMilliseconds(ms);
-            while (DateTime.Now < end)
-            {
-                Application.DoEvents();
-                if (until())
-                    return true;
-                Thread.Sleep(10);
-            }
-            return until();
-        }
+        public static bool Pump(Func<bool> until, int ms) => TestEnv.Pump(until, ms);
 
         public void Dispose()
         {
