@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Linq;
 using System.IO;
 using System.Threading;
 using _galdaZo;
@@ -71,6 +72,26 @@ namespace Tests.GaldaZo
             Assert.Equal("Rechner", Parse(body).Label);
             Thread.CurrentThread.CurrentUICulture = new CultureInfo("fr-FR");
             Assert.Equal("Calculator", Parse(body).Label);
+        }
+
+        [Fact]
+        public void MissingAppletFileIsReportedAndLeavesTheAppletWithoutALabel()
+        {
+            string shown = null;
+            var closer = new System.Windows.Forms.Timer { Interval = 50 };
+            closer.Tick += (s, e) =>
+            {
+                var box = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault(f => f.Modal);
+                if (box == null) return;
+                shown = box.Text;
+                box.Close();
+            };
+            closer.Start();
+            var applet = new AppletXml(Path.Combine(dir, "no-such-applet.xml"));
+            closer.Stop();
+            // Only the missing-file report has the program's caption.
+            Assert.Equal("galdaZo", shown);
+            Assert.Null(applet.Label);
         }
     }
 }
