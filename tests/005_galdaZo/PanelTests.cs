@@ -150,15 +150,40 @@ namespace Tests.GaldaZo
             }
         }
 
+        /// <summary>One start of the program's Main in an AppDomain of its own on its galdaZo.exe.config, as a new process has it: returns where the panel opened, then moves it to 100,120 and closes it.</summary>
+        static Point StartMoveAndClose()
+        {
+            string exe = typeof(_galdaZoForm).Assembly.Location;
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\dravaNo\\3DxWare"))
+                key.Flush();
+            AppDomain domain = AppDomain.CreateDomain("galdaZo", null, new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(exe), ConfigurationFile = exe + ".config" });
+            try
+            {
+                domain.DoCallBack(() =>
+                {
+                    Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("en-US");
+                    Application.Idle += MoveAndClose;
+                });
+                domain.ExecuteAssembly(exe);
+                return (Point)domain.GetData("opened");
+            }
+            finally { AppDomain.Unload(domain); }
+        }
+
+        static void MoveAndClose(object sender, EventArgs e)
+        {
+            Application.Idle -= MoveAndClose;
+            Form form = Application.OpenForms[0];
+            AppDomain.CurrentDomain.SetData("opened", form.Location);
+            form.Location = new Point(100, 120);
+            form.Close();
+        }
+
         [Fact]
         public void ClosingSavesLocationForNextStart()
         {
-            var form = Started();
-            form.Location = new Point(100, 120);
-            form.Close();
-            Assert.Contains(Directory.GetFiles(TestEnv.Root, "user.config", SearchOption.AllDirectories), f => File.ReadAllText(f).Contains("100, 120"));
-            using (var next = Started())
-                Assert.Equal(new Point(100, 120), next.Location);
+            StartMoveAndClose();
+            Assert.Equal(new Point(100, 120), StartMoveAndClose());
         }
     }
 }
