@@ -487,11 +487,13 @@ namespace _dorbeTo
                     : DeviceType.SMPW;
 
                 _pairingPanel = new PairingPanel(_deviceTypeToBePaired);
-                _pairingPanel.ShowDialog(this);
+                if (_pairingPanel.ShowDialog(this) == DialogResult.OK)
+                    Close();
                 return;
             }
 
-            this.ShowDialog<DeviceSelectionPanel>();
+            if (this.ShowDialog<DeviceSelectionPanel>() == DialogResult.OK)
+                Show();
         }
 
         private void OverviewPanel_FormClosed(object sender, FormClosedEventArgs e)
@@ -609,7 +611,8 @@ namespace _dorbeTo
             _expectReconnecting = Receiver.IsUR;
 
             _pairingPanel = new PairingPanel(deviceType);
-            _pairingPanel.ShowDialog(owner);
+            if (_pairingPanel.ShowDialog(owner) == DialogResult.OK)
+                owner.DialogResult = DialogResult.OK;
         }
 
         /// <summary>

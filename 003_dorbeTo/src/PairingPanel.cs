@@ -107,7 +107,8 @@ namespace _dorbeTo {
     }
 
     private void ContinueBtn_Click(object sender, EventArgs e) {
-      this.ShowDialog<PairingConfirmationPanel, DevicePathEx>(_devicePath);
+      if (this.ShowDialog<PairingConfirmationPanel, DevicePathEx>(_devicePath) == DialogResult.OK)
+        DialogResult = DialogResult.OK;
     }
 
     private void MainPanel_MouseDown(object sender, MouseEventArgs e) {

@@ -147,17 +147,10 @@ namespace _dorbeTo
             base.OnFormClosed(e);
         }
 
-        /// <summary>Back to the overview of a universal receiver; a dedicated receiver is done.</summary>
+        /// <summary>Ends with OK, so each panel before it closes in turn: back to the overview of a universal receiver; a dedicated receiver is done.</summary>
         private void Finish()
         {
-            if (!OverviewPanel.Instance.Receiver.IsUR)
-            {
-                CloseAllPanels();
-                return;
-            }
-            foreach (Form panel in Application.OpenForms.Cast<Form>().Where(f => f != OverviewPanel.Instance).ToList())
-                panel.Close();
-            OverviewPanel.Instance.Show();
+            DialogResult = DialogResult.OK;
         }
 
         protected override void WndProc(ref Message m)

@@ -67,6 +67,14 @@ namespace Tests.Pairing
         /// <summary>Clicks the button once the current event is done, as a user would.</summary>
         public static void Click(Form form, Button button) => form.BeginInvoke(new Action(() => button.PerformClick()));
 
+        /// <summary>Once the confirmation meets the condition, it is kept in Reached and its Close button is clicked.</summary>
+        public void CloseConfirmationWhen(Func<PairingConfirmationPanel, bool> condition) => Tick = () =>
+        {
+            var confirmation = Application.OpenForms.OfType<PairingConfirmationPanel>().FirstOrDefault(condition);
+            if (confirmation != null && Reached == null)
+                Click(Reached = confirmation, confirmation.Controls.OfType<Button>().Single(b => b.Text == "Close"));
+        };
+
         public IEnumerable<DevicePanel> Tiles => Overview.Controls.OfType<DevicePanel>();
 
         public static bool Pump(Func<bool> until, int ms) => TestEnv.Pump(until, ms);

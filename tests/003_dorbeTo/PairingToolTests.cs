@@ -100,11 +100,13 @@ namespace Tests.Pairing
                             f.Controls.OfType<Button>().Single(b => b.Text == "Continue").PerformClick();
                         }));
                 };
-                t.Goal = f => (f as PairingConfirmationPanel)?.Movement > 0;
+                t.CloseConfirmationWhen(f => f.Movement > 0);
                 PairingTool.Click(t.Overview, PairingTool.Get<Button>(t.Overview, "PairBtn"));
-                Assert.True(PairingTool.Pump(() => t.Reached != null, 15000));
+                Assert.True(PairingTool.Pump(() => t.Reached != null && Application.OpenForms.Count == 1, 15000));
                 Assert.Equal(new[] { typeof(DeviceSelectionPanel), typeof(PairingPanel), typeof(PairingConfirmationPanel) }, t.Shown.Select(f => f.GetType()));
                 Assert.Contains(t.Overview.Receiver.ConnectedDevices, d => d.Type == DeviceType.SMPW && d.SlotIndex == 1);
+                Assert.True(t.Overview.Visible);
+                Assert.Contains(t.Tiles, d => d.DeviceType == DeviceType.SMPW);
             }
         }
 
@@ -123,9 +125,11 @@ namespace Tests.Pairing
         {
             using (var t = new PairingTool("receiver SMW 1.20", Smw, "waiting SMW 0005E6F7A8B9C0"))
             {
-                t.Goal = f => f is PairingConfirmationPanel;
+                t.CloseConfirmationWhen(f => true);
                 PairingTool.Click(t.Overview, PairingTool.Get<Button>(t.Overview, "OverviewCloseBtn"));
-                Assert.True(PairingTool.Pump(() => t.Reached != null, 10000));
+                Application.Run(t.Overview);
+                Assert.NotNull(t.Reached);
+                Assert.Empty(Application.OpenForms);
             }
             using (var t = new PairingTool("receiver SMW 1.20", Smw))
             {
