@@ -1,6 +1,6 @@
 // Stand-in for the desktop toast helper (DesktopNotificationManagerCompat and its activator base
-// class). There is no COM here: the registration is written to the registry as on Windows, and
-// toasts go to the Windows.UI.Notifications stand-in.
+// class). There is no COM here: the registration is written to the registry as on Windows, toasts
+// go to the Windows.UI.Notifications stand-in, and a click is played from the command line.
 using System;
 using System.Diagnostics;
 using Microsoft.Win32;
@@ -20,9 +20,15 @@ namespace DesktopNotifications
                 "\"" + Process.GetCurrentProcess().MainModule.FileName + "\" -ToastActivated");
         }
 
+        /// <summary>Registers the activator. In the toast host's place, a start with -ToastActivated followed by a
+        /// clicked toast's arguments (as the host would pass them) activates a new T with them.</summary>
         public static void RegisterActivator<T>() where T : NotificationActivator, new()
         {
             activator = typeof(T);
+            string[] args = Environment.GetCommandLineArgs();
+            int i = Array.IndexOf(args, "-ToastActivated");
+            if (i > 0 && i + 1 < args.Length)
+                new T().OnActivated(args[i + 1], new NotificationUserInput(), aumid);
         }
 
         /// <summary>True when the installer has registered the activator machine-wide (and made the shortcut).</summary>
