@@ -157,17 +157,14 @@ namespace Tests.GaldaZo
             using (RegistryKey key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\dravaNo\\3DxWare"))
                 key.Flush();
             AppDomain domain = AppDomain.CreateDomain("galdaZo", null, new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(exe), ConfigurationFile = exe + ".config" });
-            try
+            // Not unloaded: under Mono, unloading a domain that ran WinForms crashes the test host later.
+            domain.DoCallBack(() =>
             {
-                domain.DoCallBack(() =>
-                {
-                    Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("en-US");
-                    Application.Idle += MoveAndClose;
-                });
-                domain.ExecuteAssembly(exe);
-                return (Point)domain.GetData("opened");
-            }
-            finally { AppDomain.Unload(domain); }
+                Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("en-US");
+                Application.Idle += MoveAndClose;
+            });
+            domain.ExecuteAssembly(exe);
+            return (Point)domain.GetData("opened");
         }
 
         static void MoveAndClose(object sender, EventArgs e)
