@@ -72,13 +72,14 @@ namespace Tests.BriteZa
             string dir = null;
             LcdCfg.GetDir(ref dir);
             string file = Path.Combine(dir, "lcdcfg.xml");
-            File.Copy(Shipped, file, true);
+            // An LCD switched off in the file is off at once: subscribing hands over the current data.
+            File.WriteAllText(file, File.ReadAllText(Shipped).Replace("<LCDIntensity>82</LCDIntensity>", "<LCDIntensity>0</LCDIntensity>"));
             using (var observer = new LcdCfg.Observer())
             using (var changed = new ManualResetEventSlim())
             {
-                uint intensity = 0;
+                uint? intensity = null;
                 observer.LcdCfgChanged += (s, e) => { intensity = e.LcdCfg.Device(50739).Layout.LCDIntensity; if (intensity == 40) changed.Set(); };
-                Assert.Equal(82u, intensity);
+                Assert.Equal(0u, intensity);
                 File.WriteAllText(file, File.ReadAllText(Shipped).Replace("<LCDIntensity>82</LCDIntensity>", "<LCDIntensity>40</LCDIntensity>"));
                 Assert.True(changed.Wait(TimeSpan.FromSeconds(20)));
             }

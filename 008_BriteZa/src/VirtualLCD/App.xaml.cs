@@ -182,19 +182,28 @@ namespace BriteZa.VirtualLCD
                 
             }
 
-            if (actiontype == ActionType.Show)
+            Action post = () =>
             {
-                NativeMethods.PostMessage(hwnd, (NativeMethods.WindowMessages)wm_ShowWindow, (IntPtr)pid, (IntPtr)0);
-            }
-            else if (actiontype == ActionType.Hide)
-            {
-                NativeMethods.PostMessage(hwnd, (NativeMethods.WindowMessages)wm_HideWindow, (IntPtr)pid, (IntPtr)0);
+                if (actiontype == ActionType.Show)
+                {
+                    NativeMethods.PostMessage(hwnd, (NativeMethods.WindowMessages)wm_ShowWindow, (IntPtr)pid, (IntPtr)0);
+                }
+                else if (actiontype == ActionType.Hide)
+                {
+                    NativeMethods.PostMessage(hwnd, (NativeMethods.WindowMessages)wm_HideWindow, (IntPtr)pid, (IntPtr)0);
 
-            }
-            else if (actiontype == ActionType.Toggle)
-            {
-                NativeMethods.PostMessage(hwnd, (NativeMethods.WindowMessages)wm_ToggleWindow, (IntPtr)pid, (IntPtr)0);
-            }
+                }
+                else if (actiontype == ActionType.Toggle)
+                {
+                    NativeMethods.PostMessage(hwnd, (NativeMethods.WindowMessages)wm_ToggleWindow, (IntPtr)pid, (IntPtr)0);
+                }
+            };
+            // The host posts once it is idle: by then its window has hooked the messages and the
+            // panels are loaded.
+            if (fOk)
+                Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ApplicationIdle, post);
+            else
+                post();
 
             // Non-host launches always quit after posting; the host quits only on exit.
             if (!fOk || actiontype == ActionType.Exit)

@@ -152,10 +152,10 @@ namespace BriteZa.VirtualLCD
             this.Left = p.X;
             this.Top = p.Y;
 
+            this.Enable = true;
+
             // Subscribed here and removed in OnClosed, so only loaded windows receive changes.
             App.LcdcfgObserver.LcdCfgChanged += LcdcfgObserver_LcdCfgChanged;
-
-            this.Enable = true;
         }
 
         private void FadeIn_Begin()
@@ -275,8 +275,6 @@ namespace BriteZa.VirtualLCD
 
         private void HeadUpDisplay_Closing(object sender, CancelEventArgs e)
         {
-            System.Windows.Point p = new System.Windows.Point(this.Left, this.Top);
-            Properties.Settings.Default.Position = p;
             Properties.Settings.Default.Save();
         }
 
@@ -308,6 +306,8 @@ namespace BriteZa.VirtualLCD
             {
                 this.ReleaseMouseCapture();
                 isDragging = false;
+                // The place a panel is dragged to is the one saved on closing.
+                Properties.Settings.Default.Position = new System.Windows.Point(this.Left, this.Top);
             }
         }
 

@@ -166,8 +166,14 @@ namespace BriteZa.VirtualLCD
             int pid = wParam.ToInt32();
             HeadUpDisplay hupw;
             huds.TryGetValue(pid, out hupw);
-            if (hupw == null) hupw = CreateVirtualLCD(pid);
-            if (hupw == null) return IntPtr.Zero;
+            // A panel created here hides itself when loaded, so the message is posted again once idle.
+            if (hupw == null)
+            {
+                if (CreateVirtualLCD(pid) != null)
+                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ApplicationIdle, new Action(() =>
+                        NativeMethods.PostMessage(hwnd, (NativeMethods.WindowMessages)msg, wParam, lParam)));
+                return IntPtr.Zero;
+            }
 
             if (msg == App.wm_ShowWindow)
                 hupw.Show();

@@ -40,8 +40,7 @@ namespace BriteZa.VirtualLCD
 
             if (device != null)
             {
-                // Only the first pressed key in the order 1 to 4 picks the background; a missing
-                // resource gives a null brush.
+                // Only the first pressed key in the order 1 to 4 picks the background.
                 if (device.IsKeyPress("v3dk_1")) { this.Background = (ImageBrush)TryFindResource("WindowBackground_p1_active"); }
                 else if (device.IsKeyPress("v3dk_2")) { this.Background = (ImageBrush)TryFindResource("WindowBackground_p2_active"); }
                 else if (device.IsKeyPress("v3dk_3")) { this.Background = (ImageBrush)TryFindResource("WindowBackground_p3_active"); }
