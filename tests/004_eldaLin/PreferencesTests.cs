@@ -10,7 +10,12 @@ namespace Tests.EldaLin
         static readonly ApplicationSettingsBase Settings = (ApplicationSettingsBase)typeof(Preferences).Assembly
             .GetType("_eldaLin.Properties.Settings").GetProperty("Default").GetValue(null);
 
-        public PreferencesTests() => Settings.Reset();
+        public PreferencesTests()
+        {
+            // HOME points at the tests' temporary folder before Reset writes the user.config.
+            Assert.NotNull(TestEnv.Root);
+            Settings.Reset();
+        }
 
         [Fact]
         public void NextToInputCheckBoxSwitchesBetweenCaretAndLastPosition()
