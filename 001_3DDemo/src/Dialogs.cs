@@ -99,23 +99,59 @@ namespace _3DDemo
         public Form3Dx6() : base("Trainer", "Congratulations: you have completed every lesson.\nClose the trainer?", DialogResult.Yes, DialogResult.No) { }
     }
 
-    public class PanUDDetailsForm : TrainerDialog { public PanUDDetailsForm() : base("Up and down", "") { } }
+    public class PanUDDetailsForm : TrainerDialog
+    {
+        public PanUDDetailsForm()
+            : base("Up and down", "On this page the model moves only up and down. Pull the cap up to lift the model and push it down to lower it; the model stops when you let go of the cap.") { }
+    }
 
-    public class PanLRDetailsForm : TrainerDialog { public PanLRDetailsForm() : base("Left and right", "") { } }
+    public class PanLRDetailsForm : TrainerDialog
+    {
+        public PanLRDetailsForm()
+            : base("Left and right", "On this page the model moves only left and right. Push the cap to the left or to the right and the model slides the same way; it stops when you let go.") { }
+    }
 
-    public class ZoomDetailsForm : TrainerDialog { public ZoomDetailsForm() : base("Zoom", "") { } }
+    public class ZoomDetailsForm : TrainerDialog
+    {
+        public ZoomDetailsForm()
+            : base("Zoom", "On this page the model comes nearer or goes further away. Push the cap forward or pull it back towards you to zoom in and out; the model stops when you let go.") { }
+    }
 
-    public class RotYDetailsForm : TrainerDialog { public RotYDetailsForm() : base("Spin", "") { } }
+    public class RotYDetailsForm : TrainerDialog
+    {
+        public RotYDetailsForm()
+            : base("Spin", "On this page the model spins about its upright axis. Twist the cap clockwise or anticlockwise, as you would turn a knob, and the model spins the same way.") { }
+    }
 
-    public class RotXDetailsForm : TrainerDialog { public RotXDetailsForm() : base("Tilt", "") { } }
+    public class RotXDetailsForm : TrainerDialog
+    {
+        public RotXDetailsForm()
+            : base("Tilt", "On this page the model tilts forward and back. Tilt the cap forward or back and the model tilts the same way; it stops when you let go.") { }
+    }
 
-    public class RotZDetailsForm : TrainerDialog { public RotZDetailsForm() : base("Roll", "") { } }
+    public class RotZDetailsForm : TrainerDialog
+    {
+        public RotZDetailsForm()
+            : base("Roll", "On this page the model rolls to the left and right. Roll the cap to the left or right and the model rolls the same way; it stops when you let go.") { }
+    }
 
-    public class AllDetailsForm : TrainerDialog { public AllDetailsForm() : base("All axes", "") { } }
+    public class AllDetailsForm : TrainerDialog
+    {
+        public AllDetailsForm()
+            : base("All axes", "On this page every movement works at once: move, zoom, spin, tilt and roll the model with one movement of the cap. Click Play for the game: bring the model to each target to reach the next stage.") { }
+    }
 
-    public class FinishDetailsForm : TrainerDialog { public FinishDetailsForm() : base("Finish", "") { } }
+    public class FinishDetailsForm : TrainerDialog
+    {
+        public FinishDetailsForm()
+            : base("Finish", "You have learned the six movements of the device: up and down, left and right, zoom, spin, tilt and roll. Use them together to move the models in your applications; any page can be visited again.") { }
+    }
 
-    public class SpeedControlForm : TrainerDialog { public SpeedControlForm() : base("Speed control", "") { } }
+    public class SpeedControlForm : TrainerDialog
+    {
+        public SpeedControlForm()
+            : base("Speed control", "The model's speed follows the device: the further you push, pull, twist or tilt the cap, the faster the model moves. A light touch moves it slowly, and letting go of the cap stops it.") { }
+    }
 
     public class GameStartForm : TrainerDialog
     {

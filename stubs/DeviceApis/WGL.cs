@@ -1,6 +1,7 @@
 // Stand-in for the trainer's native OpenGL renderer (namespace OpenGL, class WGL). It is not a
 // renderer: it draws the model's frame as a plain wire square (teapot) or cube on the panel, and
 // tells the game when the model has reached the stage's target, a pose computed from the stage.
+// With the record flag it appends each drawn frame to the trainer's recording.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -56,6 +57,8 @@ namespace OpenGL
 
             if ((flags & RECORD_FLAG) != 0)
             {
+                // The trainer names the recording c:/3dgame.bin; off Windows that is a folder c: under the working folder.
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath("c:/3dgame.bin")));
                 using (var file = new BinaryWriter(File.Open("c:/3dgame.bin", FileMode.Append)))
                     foreach (double value in frame)
                         file.Write(value);

@@ -1,4 +1,6 @@
 using System;
+using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using _3DDemo;
@@ -101,7 +103,7 @@ namespace Tests.Trainer
         [Fact]
         public void MenusSetMotionBarModelRecordAndOpenTheirDialogs()
         {
-            using (var t = new Trainer())
+            using (var t = new Trainer(false, After(1000, "motion 0 900 0 0 0 0")))
             {
                 t.Click("buttonNext");
                 t.Menu("menuItemMotionBar");
@@ -114,6 +116,17 @@ namespace Tests.Trainer
 
                 t.Menu("menuItemRecord");
                 Assert.Equal(0x10000u, t.Get<uint>("oglDrawFlag") & 0x10000u);
+                // The motion is drawn, and the recording ends with the drawn frame.
+                Assert.True(Trainer.Pump(() => Magellan.mathFrame[13] > 0 && File.Exists("c:/3dgame.bin"), 5000));
+                byte[] recording = File.ReadAllBytes("c:/3dgame.bin");
+                Assert.Equal(Magellan.mathFrame, Enumerable.Range(0, 16).Select(i => BitConverter.ToDouble(recording, recording.Length - 128 + 8 * i)));
+                Panel model = t.Get<Panel>("panelModel");
+                using (var screen = new Bitmap(model.Width, model.Height))
+                {
+                    using (Graphics g = Graphics.FromImage(screen))
+                        g.CopyFromScreen(model.PointToScreen(Point.Empty), Point.Empty, model.Size);
+                    Assert.Contains(Color.Lime.ToArgb(), Enumerable.Range(0, model.Width * model.Height).Select(i => screen.GetPixel(i % model.Width, i / model.Width).ToArgb()));
+                }
                 t.Menu("menuItemCube");
                 Assert.Equal(1u, t.Get<uint>("oglDrawFlag"));
                 Assert.False(t.Get<MenuItem>("menuItemRecord").Checked);
@@ -144,6 +157,8 @@ namespace Tests.Trainer
                 t.Tabs.SelectedIndex = 8;
                 t.Click("buttonFinishDetail");
                 Assert.Equal(new[] { typeof(ZoomDetailsForm), typeof(FinishDetailsForm) }, t.DialogTypes);
+                Assert.Contains("zoom in and out", t.Dialogs[0].Controls.OfType<Label>().Single().Text);
+                Assert.Contains("six movements", t.Dialogs[1].Controls.OfType<Label>().Single().Text);
             }
         }
 
