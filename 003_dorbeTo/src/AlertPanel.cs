@@ -34,7 +34,7 @@ namespace _dorbeTo
                 return alert.Show(text, buttons, false);
         }
 
-        /// <summary>Shows the text modally until a button, or the code that opened it, closes it.</summary>
+        /// <summary>Shows the text modally until a button, or the code that opened it, closes it; Close ends the tool.</summary>
         public void ShowWithoutDialogResult(string text, AlertPanelButtons buttons)
         {
             Show(text, buttons, true);
@@ -50,7 +50,7 @@ namespace _dorbeTo
                     AddButton("Yes", DialogResult.Yes);
                     break;
                 case AlertPanelButtons.Close:
-                    AddButton("Close", DialogResult.Abort).Click += (s, e) => CloseAllPanels();
+                    AddButton("Close", DialogResult.Abort);
                     break;
                 case AlertPanelButtons.Back:
                     AddButton("Back", DialogResult.Cancel);
@@ -60,7 +60,10 @@ namespace _dorbeTo
                     break;
             }
             StartPosition = Owner != null && Owner.Visible ? FormStartPosition.CenterParent : FormStartPosition.CenterScreen;
-            return fromOwner && Owner != null ? ShowDialog(Owner) : ShowDialog();
+            DialogResult result = fromOwner && Owner != null ? ShowDialog(Owner) : ShowDialog();
+            if (result == DialogResult.Abort)
+                CloseAllPanels();
+            return result;
         }
 
         private Button AddButton(string key, DialogResult result)

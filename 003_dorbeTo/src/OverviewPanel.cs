@@ -487,7 +487,8 @@ namespace _dorbeTo
                     : DeviceType.SMPW;
 
                 _pairingPanel = new PairingPanel(_deviceTypeToBePaired);
-                if (_pairingPanel.ShowDialog(this) == DialogResult.OK)
+                DialogResult result = _pairingPanel.ShowDialog(this);
+                if (result == DialogResult.OK || result == DialogResult.Abort)
                     Close();
                 return;
             }
@@ -598,9 +599,12 @@ namespace _dorbeTo
                 if (version.CompareTo(new Version("1.04")) < 0)
                 {
                     Log.WriteLine(string.Format("Receiver firmware version is old ({0}).", version));
-                    if (new DeviceUpdatePanel().ShowDialog(owner) != DialogResult.OK)
+                    DialogResult updateResult = new DeviceUpdatePanel().ShowDialog(owner);
+                    if (updateResult != DialogResult.OK)
                     {
                         Log.WriteLine("ERROR in DeviceUpdatePanel.");
+                        if (updateResult == DialogResult.Abort)
+                            CloseAllPanels();
                         return;
                     }
                 }
@@ -611,8 +615,11 @@ namespace _dorbeTo
             _expectReconnecting = Receiver.IsUR;
 
             _pairingPanel = new PairingPanel(deviceType);
-            if (_pairingPanel.ShowDialog(owner) == DialogResult.OK)
+            DialogResult pairingResult = _pairingPanel.ShowDialog(owner);
+            if (pairingResult == DialogResult.OK)
                 owner.DialogResult = DialogResult.OK;
+            else if (pairingResult == DialogResult.Abort)
+                CloseAllPanels();
         }
 
         /// <summary>
@@ -897,7 +904,7 @@ namespace _dorbeTo
         {
             AlertPanel.Show(messageText, AlertPanelButtons.OK);
 
-            Close();
+            CloseAllPanels();
         }
 
         #region Windows Form Designer generated code

@@ -63,9 +63,18 @@ namespace _dorbeTo
             control.MouseUp += up;
         }
 
-        /// <summary>Closes every panel, which ends the tool.</summary>
+        /// <summary>
+        /// Ends the tool: the innermost open panel ends with Abort, and each panel that showed it
+        /// ends the same way in turn, so the panels close one loop at a time and the last one in its own.
+        /// </summary>
         public void CloseAllPanels()
         {
+            Form step = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+            if (step != null)
+            {
+                step.DialogResult = DialogResult.Abort;
+                return;
+            }
             foreach (Form panel in Application.OpenForms.Cast<Form>().Reverse().ToList())
                 panel.Close();
         }
@@ -86,12 +95,15 @@ namespace _dorbeTo
             return ShowPanel((T)Activator.CreateInstance(typeof(T), arg));
         }
 
-        /// <summary>Shows the panel modally in this panel's place.</summary>
+        /// <summary>Shows the panel modally in this panel's place; when it ends with Abort, the tool goes on closing.</summary>
         private DialogResult ShowPanel(Form panel)
         {
             panel.StartPosition = FormStartPosition.Manual;
             panel.Location = MeasureLocation(panel);
-            return panel.ShowDialog(this);
+            DialogResult result = panel.ShowDialog(this);
+            if (result == DialogResult.Abort)
+                CloseAllPanels();
+            return result;
         }
     }
 }

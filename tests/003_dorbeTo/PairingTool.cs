@@ -75,6 +75,18 @@ namespace Tests.Pairing
                 Click(Reached = confirmation, confirmation.Controls.OfType<Button>().Single(b => b.Text == "Close"));
         };
 
+        /// <summary>Runs the tool's loop as Program does; false when it has not ended in time, after which every loop is made to end.</summary>
+        public bool RunUntilClosed(int ms)
+        {
+            var end = DateTime.Now.AddMilliseconds(ms);
+            bool late = false;
+            Action tick = Tick;
+            var context = new ApplicationContext(Overview);
+            Tick = () => { tick(); if (DateTime.Now > end) { late = true; context.MainForm = null; Application.ExitThread(); } };
+            Application.Run(context);
+            return !late && Application.OpenForms.Count == 0;
+        }
+
         public IEnumerable<DevicePanel> Tiles => Overview.Controls.OfType<DevicePanel>();
 
         public static bool Pump(Func<bool> until, int ms) => TestEnv.Pump(until, ms);

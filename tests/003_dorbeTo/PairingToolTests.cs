@@ -94,11 +94,7 @@ namespace Tests.Pairing
                 t.OnPanel = f =>
                 {
                     if (f is DeviceSelectionPanel)
-                        f.BeginInvoke(new Action(() =>
-                        {
-                            f.Controls.OfType<DevicePanel>().Single(d => d.DeviceType == DeviceType.SMPW).SelectDevice();
-                            f.Controls.OfType<Button>().Single(b => b.Text == "Continue").PerformClick();
-                        }));
+                        PickAndContinue(f, DeviceType.SMPW);
                 };
                 t.CloseConfirmationWhen(f => f.Movement > 0);
                 PairingTool.Click(t.Overview, PairingTool.Get<Button>(t.Overview, "PairBtn"));
@@ -127,9 +123,8 @@ namespace Tests.Pairing
             {
                 t.CloseConfirmationWhen(f => true);
                 PairingTool.Click(t.Overview, PairingTool.Get<Button>(t.Overview, "OverviewCloseBtn"));
-                Application.Run(t.Overview);
+                Assert.True(t.RunUntilClosed(15000));
                 Assert.NotNull(t.Reached);
-                Assert.Empty(Application.OpenForms);
             }
             using (var t = new PairingTool("receiver SMW 1.20", Smw))
             {
@@ -172,6 +167,65 @@ namespace Tests.Pairing
                 Assert.Contains(100u, percents);
                 Assert.Equal("1.11", t.Overview.Receiver.VersionNumber);
             }
+        }
+
+        /// <summary>Starts adding a device (choosing the type on a universal receiver), then on T clicks X and No, and X and Yes.</summary>
+        static void CloseFromStep<T>(DeviceType type, params string[] scenario) where T : Form
+        {
+            using (var t = new PairingTool(scenario))
+            {
+                bool keptOpen = false;
+                t.OnPanel = f =>
+                {
+                    if (f is DeviceSelectionPanel)
+                        PickAndContinue(f, type);
+                    if (f is AlertPanel)
+                        f.DialogResult = t.Alerts.Count == 1 ? DialogResult.No : DialogResult.Yes;
+                    if (f is T)
+                        f.BeginInvoke(new Action(() =>
+                        {
+                            PairingTool.Call(f, "CloseBtn_Click", null, EventArgs.Empty);
+                            keptOpen = f.Visible;
+                            PairingTool.Call(f, "CloseBtn_Click", null, EventArgs.Empty);
+                        }));
+                };
+                PairingTool.Click(t.Overview, PairingTool.Get<Button>(t.Overview, t.Overview.Receiver.IsUR ? "PairBtn" : "OverviewCloseBtn"));
+                Assert.True(t.RunUntilClosed(20000));
+                Assert.True(keptOpen);
+                Assert.Equal(2, t.Alerts.Count(a => a == "Do you want to close the pairing tool?"));
+            }
+        }
+
+        static void PickAndContinue(Form selection, DeviceType type) => selection.BeginInvoke(new Action(() =>
+        {
+            selection.Controls.OfType<DevicePanel>().Single(d => d.DeviceType == type).SelectDevice();
+            selection.Controls.OfType<Button>().Single(b => b.Text == "Continue").PerformClick();
+        }));
+
+        [Fact]
+        public void ClosingFromAStepAsksAndThenEndsTheWholeTool()
+        {
+            CloseFromStep<PairingConfirmationPanel>(DeviceType.SMPW, UR, Smw, "waiting SMPW 0003C4D5E6F7A8");
+            CloseFromStep<DeviceUpdatePanel>(DeviceType.Euclid, "receiver UR 1.03", Mouse);
+            CloseFromStep<PairingPanel>(DeviceType.None, "receiver SMW 1.20", Smw);
+        }
+
+        [Fact]
+        public void AnAlertThatClosesTheToolEndsItFromAStep()
+        {
+            foreach (string change in new[] { "at 1500 unplug", "at 1500 plug SMW 1.20" })
+                using (var t = new PairingTool(UR, Smw, change))
+                {
+                    t.OnPanel = f =>
+                    {
+                        if (f is AlertPanel)
+                            PairingTool.Click(f, f.Controls.OfType<Button>().Single());
+                    };
+                    PairingTool.Click(t.Overview, PairingTool.Get<Button>(t.Overview, "PairBtn"));
+                    Assert.True(t.RunUntilClosed(20000));
+                    Assert.IsType<DeviceSelectionPanel>(t.Shown.First());
+                    Assert.Equal(2, t.Shown.Count);
+                }
         }
 
         [Fact]
