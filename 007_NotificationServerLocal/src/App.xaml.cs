@@ -39,11 +39,16 @@ namespace NotificationServer_Local
             try
             {
                 {
-                    // A zero timeout only polls. Any exception leaves haveMutex false, so the
-                    // retry loop below takes over.
+                    // A zero timeout only polls. An abandoned mutex, left by an instance that ended
+                    // without releasing it, is owned all the same; any other exception leaves
+                    // haveMutex false, so the retry loop below takes over.
                     haveMutex = mtx.WaitOne(0);
                     if (haveMutex) Log.Message("Got zalviNex Mutex on first request\n");
                 }
+            }
+            catch (AbandonedMutexException)
+            {
+                haveMutex = true;
             }
             catch
             {
@@ -64,15 +69,22 @@ namespace NotificationServer_Local
                 if (hWndOwner != IntPtr.Zero)
                 {
                     Log.Message(String.Format("Another instance is running as {0}.  Waiting...\n", proc.Id));
-                    haveMutex = mtx.WaitOne(500);
+                    try
+                    {
+                        haveMutex = mtx.WaitOne(500);
+                    }
+                    catch (AbandonedMutexException) { haveMutex = true; }
                 }
                 try
                 {
+                    // A second wait after a successful one would own the mutex twice, and it is released once.
+                    if (!haveMutex)
                     {
                         Log.Message(String.Format("Could not get zalviNex Mutex.  Waiting... {0}\n", i + 1));
                         haveMutex = mtx.WaitOne(500);
                     }
                 }
+                catch (AbandonedMutexException) { haveMutex = true; }
                 catch { }
             }
 

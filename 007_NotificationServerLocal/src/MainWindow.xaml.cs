@@ -573,7 +573,8 @@ namespace NotificationServer_Local
             {
                 if (WebFile.Length > 0)
                 {
-                    DownloadFileToDisk(WebFile, Destination);
+                    // An empty result is a failed download: nothing is started then.
+                    if (DownloadFileToDisk(WebFile, Destination).Length == 0) return;
                 }
                 if (Exe.Length > 0)
                 {
@@ -707,7 +708,7 @@ namespace NotificationServer_Local
 
                     try
                     {
-                        HttpWebRequest request = (HttpWebRequest)WebRequest.Create(new Uri(Uri.EscapeUriString(httpImage)));
+                        HttpWebRequest request = (HttpWebRequest)WebRequest.Create(new Uri(httpImage));
                         request.MaximumAutomaticRedirections = 4;
                         request.MaximumResponseHeadersLength = 4;
                         // Set credentials to use for this request.
@@ -717,12 +718,14 @@ namespace NotificationServer_Local
                             Log.Message($"Response.ContentLength={response.ContentLength}, ContentType={response.ContentType}\n");
 
                             using (var content = response.GetResponseStream())
-                            using (var fileStream = File.OpenWrite(iconPath))
+                            using (var fileStream = File.Create(iconPath + ".part"))
                             {
                                 content.CopyTo(fileStream);
                                 fileStream.Close();
                                 content.Close();
                             }
+                            // Only a whole file takes the name that File.Exists above takes as downloaded.
+                            File.Move(iconPath + ".part", iconPath);
 
                             Log.Message($"DownloadImageToDisk: HttpWebResponse.StatusCode for {httpImage}: {response.StatusCode}\n");
                             response.Dispose();
@@ -769,7 +772,7 @@ namespace NotificationServer_Local
 
                 try
                 {
-                    HttpWebRequest request = (HttpWebRequest)WebRequest.Create(new Uri(Uri.EscapeUriString(httpSrc)));
+                    HttpWebRequest request = (HttpWebRequest)WebRequest.Create(new Uri(httpSrc));
                     request.MaximumAutomaticRedirections = 4;
                     request.MaximumResponseHeadersLength = 4;
                     // Set credentials to use for this request.
@@ -779,12 +782,14 @@ namespace NotificationServer_Local
                         Log.Message($"Response.ContentLength={response.ContentLength}, ContentType={response.ContentType}\n");
 
                         using (var content = response.GetResponseStream())
-                        using (var fileStream = File.OpenWrite(destination))
+                        using (var fileStream = File.Create(destination + ".part"))
                         {
                             content.CopyTo(fileStream);
                             fileStream.Close();
                             content.Close();
                         }
+                        // Only a whole file takes the name that File.Exists above takes as downloaded.
+                        File.Move(destination + ".part", destination);
 
                         Log.Message($"DownloadFileToDisk: HttpWebResponse.StatusCode for {httpSrc}: {response.StatusCode}\n");
                         response.Dispose();

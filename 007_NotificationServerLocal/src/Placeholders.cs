@@ -28,9 +28,10 @@ namespace NotificationServer_Local
             Add("{Region}",  System.Threading.Thread.CurrentThread.CurrentUICulture.Name);
 
 
+            // GetValue gives null when the key itself is missing; Convert turns that into "".
             Add("{obviRoWinCoreDir}", 
-                Microsoft.Win32.Registry.GetValue(
-         "HKEY_LOCAL_MACHINE\\SOFTWARE\\dravaNo\\obviRoWare", "Home Directory", @"").ToString());
+                Convert.ToString(Microsoft.Win32.Registry.GetValue(
+         "HKEY_LOCAL_MACHINE\\SOFTWARE\\dravaNo\\obviRoWare", "Home Directory", @"")));
             // GetTempPath ends with a backslash, so the result is the temp folder plus
             // "dravaNo\".
             Add("{obviRoTmpDir}", System.IO.Path.GetTempPath() + "dravaNo\\");
