@@ -124,8 +124,8 @@ namespace radial_menus
             if (source == null)
                 return null;
 
-            // If either side already matches the limit, the image is copied without scaling.
-            if (maxWidth == source.Width || maxHeight == source.Height)
+            // If both sides already match the limit, the image is copied without scaling.
+            if (maxWidth == source.Width && maxHeight == source.Height)
             {
                 return new System.Drawing.Bitmap(source);
             }
