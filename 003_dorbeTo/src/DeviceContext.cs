@@ -47,6 +47,9 @@ namespace _dorbeTo
                 OpenRawInput(hWnd);
             }
 
+            // Made before the thread starts, so a StopTracking right after this call finds it.
+            _closeEvent = NativeMethods.CreateEvent(IntPtr.Zero, true, false, "");
+
             _thread = new Thread(ThreadProc);
             _thread.IsBackground = true;
             _thread.Start();
@@ -82,6 +85,8 @@ namespace _dorbeTo
             if (hid == EuclidControl.InvalidHandleValue)
             {
                 Log.WriteLine("Failed to open HID client");
+                NativeMethods.CloseHandle(_closeEvent);
+                _closeEvent = IntPtr.Zero;
                 return;
             }
 
@@ -93,8 +98,6 @@ namespace _dorbeTo
             // it stays pinned until the loop ends and gc.Free runs last.
             GCHandle gc = GCHandle.Alloc(overlapped, GCHandleType.Pinned);
             IntPtr oaddr = gc.AddrOfPinnedObject();
-
-            _closeEvent = NativeMethods.CreateEvent(IntPtr.Zero, true, false, "");
 
             // The order sets the WaitForMultipleObjects result: 0 for read completion, 1 for the
             // close event.

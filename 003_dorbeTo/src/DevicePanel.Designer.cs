@@ -10,6 +10,8 @@ namespace _dorbeTo
             {
                 components.Dispose();
             }
+            if (disposing)
+                _borderColor.Dispose();
             base.Dispose(disposing);
         }
 

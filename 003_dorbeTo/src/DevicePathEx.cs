@@ -47,7 +47,7 @@ namespace _dorbeTo
         {
             // The path is uppercased so the "VID_", "&PID_", "&MI_", "&COL" and DFU searches below
             // only need the uppercase form. Path therefore also returns the uppercased text.
-            _devicePath = devicePath.ToUpper();
+            _devicePath = devicePath.ToUpperInvariant();
             _devInst = devInst;
             int temp; // temp int needed for TryParse operations below
 
@@ -315,7 +315,7 @@ namespace _dorbeTo
             // devInst.
             if (NativeMethods.CM_Get_Device_ID(devInst, devInstanceId, (uint)(devInstanceId.Capacity + 1), 0) == NativeMethods.CONFIGRET.CR_SUCCESS)
             {
-                return devInstanceId.ToString().ToUpper();
+                return devInstanceId.ToString().ToUpperInvariant();
             }
 
             return string.Empty;

@@ -93,7 +93,8 @@ namespace _dorbeTo
                 Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resource);
                 if (stream != null)
                 {
-                    _resourceStr = new StreamReader(stream).ReadToEnd();
+                    using (var reader = new StreamReader(stream))
+                        _resourceStr = reader.ReadToEnd();
                     _strings.Clear();
                     // Splitting on CR and LF separately handles both line-ending styles, and
                     // RemoveEmptyEntries drops blank lines.

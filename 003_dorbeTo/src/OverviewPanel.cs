@@ -183,8 +183,8 @@ namespace _dorbeTo
                             _waitingDevices.Add(interfaceInfo.dbcc_name);
                             _devicesTimer.Stop();
                             // Records whether a disconnect countdown was running, so a later
-                            // removal can resume it. The flag is not cleared afterwards.
-                            _restartDisconnectTimer = _disconnectingTimer.Enabled;
+                            // removal can resume it; a second such device keeps the record.
+                            _restartDisconnectTimer |= _disconnectingTimer.Enabled;
                             _disconnectingTimer.Stop();
                             Log.WriteLine("WARNING: driver not installed for device: " + interfaceInfo.dbcc_name);
                             Log.WriteLine(string.Format("  Waiting for the removal of {0} device(s).",
@@ -201,25 +201,33 @@ namespace _dorbeTo
 
                         if (DevicePathEx.IsdravaNo(remInterfaceInfo.dbcc_name))
                         {
-                            // Removing a waiting device only logs. It does not restart either
-                            // timer.
+                            // Once the last waiting device is removed, both timers go on as they
+                            // were stopped: the queued arrivals and a countdown that was running.
                             if (_waitingDevices.Remove(remInterfaceInfo.dbcc_name))
                             {
                                 Log.WriteLine("Waiting device removed: " + remInterfaceInfo.dbcc_name);
                                 Log.WriteLine(string.Format("  Waiting for the removal of {0} device(s).",
                                     _waitingDevices.Count));
+                                if (_waitingDevices.Count == 0)
+                                {
+                                    _devicesTimer.Start();
+                                    if (_restartDisconnectTimer)
+                                        _disconnectingTimer.Start();
+                                    _restartDisconnectTimer = false;
+                                }
                             }
                             else
                             {
                                 // The name is upper-cased before this case-sensitive comparison,
                                 // so only entries whose Path is upper-case match.
-                                _arrivedDevices.RemoveAll(d => d.Path.Equals(remInterfaceInfo.dbcc_name.ToUpper()));
+                                _arrivedDevices.RemoveAll(d => d.Path.Equals(remInterfaceInfo.dbcc_name.ToUpperInvariant()));
 
                                 _devicesTimer.Stop();
                                 _devicesTimer.Start(); // restart the timer if it's already running
 
                                 if (_restartDisconnectTimer)
                                     _disconnectingTimer.Start();
+                                _restartDisconnectTimer = false;
                             }
                         }
 
@@ -294,10 +302,12 @@ namespace _dorbeTo
                 {
                     Log.WriteLine(string.Format("Arrived: receiver in DFU {0}", device));
 
-                    if (_dfuEvent != null)
+                    // Read once: the update thread sets the field to null when its wait ends.
+                    var dfuEvent = _dfuEvent;
+                    if (dfuEvent != null)
                     {
                         _dfuDevicePath = device;
-                        _dfuEvent.Set();
+                        dfuEvent.Set();
                     }
                     continue;
                 }
@@ -308,7 +318,8 @@ namespace _dorbeTo
                     {
                         Log.WriteLine("Receiver not ready. Delaying processing. Path: " + device.Path);
                         // Returning here skips the Clear at the end, so this entry and any later
-                        // ones stay queued for the next timer pass.
+                        // ones stay queued for the next timer pass, which is started here.
+                        _devicesTimer.Start();
                         return; // wait a moment to check receiver readyness
                     }
 
@@ -321,10 +332,11 @@ namespace _dorbeTo
                         // This is the second signal of an update: after flashing, the receiver
                         // returns under its original path, which releases the second WaitOne in
                         // UpdateFirmware.
-                        if (_dfuEvent != null)
+                        var dfuEvent = _dfuEvent;
+                        if (dfuEvent != null)
                             if (Receiver.DevicePath.Path.Equals(device.Path)) // When the receiver re-enumerates
                             {
-                                _dfuEvent.Set();
+                                dfuEvent.Set();
                             }
                     }
 
@@ -643,13 +655,14 @@ namespace _dorbeTo
                 var updateSuccess = false;
                 Percent = 2;
 
+                // Arrivals signal this only while it is non-null, so it is made before the
+                // receiver switches and comes back in DFU mode.
+                _dfuEvent = new ManualResetEvent(false);
+
                 var success = Receiver.SwitchToDfuMode();
                 Log.WriteLine(string.Format("Receiver switched to DFU mode: {0}", success));
 
                 Percent = 3;
-
-                // Arrivals signal this only while it is non-null.
-                _dfuEvent = new ManualResetEvent(false);
 
                 Percent = 4;
 
@@ -739,6 +752,8 @@ namespace _dorbeTo
 
             // When several receivers are plugged in, the first one wins.
             var receiverPath = _connectedDevices.First(d => d.IsReceiver);
+            // The replaced receiver's handle is released.
+            Receiver?.Dispose();
             if (receiverPath.IsUR)
                 Receiver = new UniversalReceiver(receiverPath);
             else if (receiverPath.IsDR)
@@ -879,7 +894,10 @@ namespace _dorbeTo
         private void RemoveTemporaryControls()
         {
             foreach (var temp in _temporaryControls)
+            {
                 Controls.Remove(temp);
+                temp.Dispose();
+            }
             _temporaryControls.Clear();
         }
 

@@ -51,7 +51,7 @@ namespace _dorbeTo
             {
                 get
                 {
-                    string p = Path.ToUpper();
+                    string p = Path.ToUpperInvariant();
                     int last = p.LastIndexOf('\\') + 1;
                     return p.Substring(last, p.LastIndexOf('#') - last).Replace('#', '\\');
                 }
@@ -161,7 +161,7 @@ namespace _dorbeTo
 
         private static string HidPath(int pid, string mi, string instance)
         {
-            return string.Format(@"\\?\hid#vid_256f&pid_{0:x4}&{1}#{2}#{{{3}}}", pid, mi.ToLower(), instance.ToLower(), NativeMethods.HidGuid);
+            return string.Format(@"\\?\hid#vid_256f&pid_{0:x4}&{1}#{2}#{{{3}}}", pid, mi.ToLowerInvariant(), instance.ToLowerInvariant(), NativeMethods.HidGuid);
         }
 
         /// <summary>The receiver's interfaces: its own, and for a universal receiver one (two for a mouse) per paired slot.</summary>
@@ -169,7 +169,7 @@ namespace _dorbeTo
         {
             if (r.InDfu)
             {
-                yield return new Interface { Owner = r, Usb = true, Path = string.Format(@"\\?\usb#vid_256f&pid_c653#{0}#{{{1}}}", r.Serial.ToLower(), NativeMethods.UsbGuid) };
+                yield return new Interface { Owner = r, Usb = true, Path = string.Format(@"\\?\usb#vid_256f&pid_c653#{0}#{{{1}}}", r.Serial.ToLowerInvariant(), NativeMethods.UsbGuid) };
                 yield break;
             }
             if (!r.IsUR)

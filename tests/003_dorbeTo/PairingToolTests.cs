@@ -103,6 +103,11 @@ namespace Tests.Pairing
                 Assert.Contains(t.Overview.Receiver.ConnectedDevices, d => d.Type == DeviceType.SMPW && d.SlotIndex == 1);
                 Assert.True(t.Overview.Visible);
                 Assert.Contains(t.Tiles, d => d.DeviceType == DeviceType.SMPW);
+                // Tracking stopped as soon as it has started still ends its reader.
+                var context = new DeviceContext(t.Overview.Receiver.ConnectedDevices.First(d => !d.IsMouse));
+                var startAndStop = new System.Threading.Thread(() => { context.StartTracking(IntPtr.Zero); context.StopTracking(); }) { IsBackground = true };
+                startAndStop.Start();
+                Assert.True(startAndStop.Join(5000));
             }
         }
 

@@ -22,6 +22,18 @@ namespace Tests.Pairing
             var dfu = new DevicePathEx(@"\\?\usb#vid_256f&pid_c653#1a2b#{a5dcbf10-6530-11d2-901f-00c04fb951ed}", 4);
             Assert.True(dfu.IsReceiverInDfuMode && !dfu.IsReceiver);
             Assert.False(DevicePathEx.IsdravaNo(@"\\?\hid#vid_046d&pid_c52b" + Guid));
+            // The tags are found under a culture whose capital of "i" is dotted too.
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("tr-TR");
+            try
+            {
+                var turkish = new DevicePathEx(@"\\?\hid#vid_256f&pid_c652&mi_04&col03#7&1a2b&0&0002" + Guid, 5);
+                Assert.Equal((0x256F, 0xC652, 4), (turkish.Vid, turkish.Pid, turkish.Mi));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
