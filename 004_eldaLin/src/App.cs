@@ -280,15 +280,17 @@ namespace _eldaLin
                     FileInfo fi = new FileInfo( filename );
                     // The watcher is created before the delete, so a deletion that has not
                     // finished yet can still be waited for below.
-                    FileSystemWatcher watcher = new FileSystemWatcher( fi.Directory.FullName, fi.Name );
-
-                    File.Delete( filename );
-                    bDeletedCorruptFile = true;
-
-                    if (File.Exists( filename ))
+                    using (FileSystemWatcher watcher = new FileSystemWatcher( fi.Directory.FullName, fi.Name ))
                     {
-                        // This blocks with no timeout until the Deleted event arrives.
-                        watcher.WaitForChanged( WatcherChangeTypes.Deleted );
+                        File.Delete( filename );
+                        bDeletedCorruptFile = true;
+
+                        // Waits in short rounds until the Deleted event arrives, checking again
+                        // after each one, so a deletion that ends before a wait begins is not missed.
+                        while (File.Exists( filename ))
+                        {
+                            watcher.WaitForChanged( WatcherChangeTypes.Deleted, 250 );
+                        }
                     }
                 }
             }

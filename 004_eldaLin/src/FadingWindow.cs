@@ -170,7 +170,8 @@ namespace _eldaLin
                 hiding = false;
                 try
                 {
-                    m_fadeOut.Stop();
+                    // Begun as controllable against this window, so it is stopped against it too.
+                    m_fadeOut.Stop( this );
                 }
                 catch
                 {

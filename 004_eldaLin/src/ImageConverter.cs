@@ -43,9 +43,12 @@ namespace _eldaLin
                 BitmapEncoder enc = new BmpBitmapEncoder();
                 enc.Frames.Add( BitmapFrame.Create( src ) );
                 enc.Save( outStream );
-                // GDI+ needs the stream kept for the lifetime of the Bitmap. Here the stream is
-                // disposed as soon as the using block ends.
-                bitmap = new Bitmap( outStream );
+                // GDI+ needs the stream kept for the lifetime of a Bitmap read from it, so the
+                // one returned is a copy that does not depend on the stream.
+                using ( Bitmap read = new Bitmap( outStream ) )
+                {
+                    bitmap = new Bitmap( read );
+                }
             }
             return bitmap;
         }

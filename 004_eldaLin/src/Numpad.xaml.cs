@@ -336,8 +336,8 @@ namespace _eldaLin
             Top = position.Y;
 
             // If the right bottom corner of the window is outside the working area, bring it in.
-            Point ptMax = PointFromScreen(new Point(screen.Bounds.Right, screen.Bounds.Bottom));
-            // ptMax is the screen's bottom-right corner relative to the window, so any excess is
+            Point ptMax = PointFromScreen(new Point(screen.WorkingArea.Right, screen.WorkingArea.Bottom));
+            // ptMax is the working area's bottom-right corner relative to the window, so any excess is
             // how far the window sticks out. With ptMax.X = 150 and ActualWidth = 200 the window
             // moves 50 left.
             if (ActualWidth > ptMax.X)
