@@ -823,10 +823,8 @@ namespace briteza
               var prefix_url = new Uri(prefix_uri, UriKind.RelativeOrAbsolute);
               if (!prefix_url.IsAbsoluteUri)
               {
-                // UnderlyingObject is an XmlNode only for navigators built over an XmlDocument.
-                // Otherwise the cast throws InvalidCastException, which the catches below do not
-                // handle.
-                prefix_url = new Uri((new Uri(new Uri(((System.Xml.XmlNode)navigator.UnderlyingObject).OwnerDocument.BaseURI), ".")), prefix_url);
+                // The navigator's BaseURI is the document's location, given to the reader below.
+                prefix_url = new Uri((new Uri(new Uri(navigator.BaseURI), ".")), prefix_url);
               }
               return new Uri(prefix_url, curie[1]);
             }
@@ -916,7 +914,7 @@ namespace briteza
             // DTDs are ignored and there is no resolver, so external entities are never fetched
             // while parsing.
             XPathDocument xdoc = new XPathDocument(System.Xml.XmlReader.Create(reader,
-              new System.Xml.XmlReaderSettings { DtdProcessing = System.Xml.DtdProcessing.Ignore, XmlResolver = null }));
+              new System.Xml.XmlReaderSettings { DtdProcessing = System.Xml.DtdProcessing.Ignore, XmlResolver = null }, m_filename));
 
             XPathNavigator navigator = xdoc.CreateNavigator();
             // If the file has no LCDCfg element, data stays null and m_lastWrite is not updated,
@@ -1010,28 +1008,31 @@ namespace briteza
 
       private void m_watcher_Changed(Object sender, FileSystemEventArgs e)
       {
-        // FileSystemWatcher events and timer callbacks run on thread-pool threads. This handler
-        // may also be entered by both at the same time.
-        m_watcherCount++;
+        // FileSystemWatcher events and timer callbacks run on thread-pool threads, and may enter
+        // this handler at the same time; the lock lets one read and timer change run at a time.
+        lock (m_timer)
+        {
+          m_watcherCount++;
 
-        // during multiple saves a timer is starting and every 
-        // new event stops the timer and restart it to prevent multiple 
-        // fetches.
-        if (m_timer.Enabled)
-        {
-          // A change event that comes in cancels a pending retry, because this call reads anyway.
-          m_timer.Stop();
-        }
-        try
-        {
-          // (re-)read configuration file
-          Read();
-        }
-        catch (Exception)
-        {
-          // Any failure, usually a locked or half-written file, schedules one more attempt after
-          // 50 ms.
-          m_timer.Start();
+          // during multiple saves a timer is starting and every 
+          // new event stops the timer and restart it to prevent multiple 
+          // fetches.
+          if (m_timer.Enabled)
+          {
+            // A change event that comes in cancels a pending retry, because this call reads anyway.
+            m_timer.Stop();
+          }
+          try
+          {
+            // (re-)read configuration file
+            Read();
+          }
+          catch (Exception)
+          {
+            // Any failure, usually a locked or half-written file, schedules one more attempt after
+            // 50 ms.
+            m_timer.Start();
+          }
         }
       }
 

@@ -500,8 +500,9 @@ namespace BriteZa
 
         Dictionary<string, ButtonData> assignments = new Dictionary<string, ButtonData>();
 
-        // These enumerated Button COM objects are not released here.
-        foreach (ProfileServer.Button asgn in profile.ButtonAssignments)
+        // Each enumerated Button COM object, and then their collection, is released once read.
+        var buttonAssignments = profile.ButtonAssignments;
+        foreach (ProfileServer.Button asgn in buttonAssignments)
         {
           // parse each button and return into a ButtonData
           ButtonData button = new ButtonData();
@@ -532,7 +533,9 @@ namespace BriteZa
             // For a duplicate V3DK the later assignment wins. Buttons with no V3DK are dropped.
             assignments[button.VKey] = button;
           }
+          asgn.ReleaseComObject();
         }
+        buttonAssignments.ReleaseComObject();
 
         deviceData = new ProfileData(info, assignments);
       }

@@ -41,7 +41,7 @@ namespace Tests.BriteZa
         public void KeysLayoutAndPressedButtonAreRead()
         {
             string file = Path.Combine(TestEnv.Root, Guid.NewGuid() + ".xml");
-            File.WriteAllText(file, Device("<InfoLine><ButtonPressed>V3DK_2</ButtonPressed></InfoLine><Layout><LCDIntensity>0</LCDIntensity><ButtonStyle>TextOnly</ButtonStyle><TextSize>Small</TextSize></Layout>"
+            File.WriteAllText(file, Device("<InfoLine><ButtonPressed>V3DK_2</ButtonPressed><Image xmlns:img=\"images/\"><Source>[img:icon.png]</Source></Image></InfoLine><Layout><LCDIntensity>0</LCDIntensity><ButtonStyle>TextOnly</ButtonStyle><TextSize>Small</TextSize></Layout>"
                 + "<Button><V3DK>V3DK_2</V3DK><Pressed>true</Pressed></Button><Button><V3DK>V3DK_3</V3DK><Pressed>false</Pressed></Button>"));
             var sp3 = ReadFile(file).Device(0xC633);
             Assert.Equal("v3dk_2", sp3.ButtonPressed);
@@ -50,6 +50,8 @@ namespace Tests.BriteZa
             Assert.Equal(0u, sp3.Layout.LCDIntensity);
             Assert.Equal(LcdCfg.ButtonStyle.TextOnly, sp3.Layout.ButtonStyle);
             Assert.Equal(LcdCfg.TextSize.Small, sp3.Layout.TextSize);
+            // A relative prefix is taken against the file's folder.
+            Assert.Equal(new Uri(Path.Combine(TestEnv.Root, "images", "icon.png")), sp3.AppIcon);
         }
 
         [Theory]

@@ -82,7 +82,7 @@ namespace BriteZa.VirtualLCD
 
                 if (CommandlineArgs[i].StartsWith(s_pid, StringComparison.OrdinalIgnoreCase))
                 {
-                    // The pid is read as hex without a 0x prefix, for example /pid=C629 gives
+                    // The pid is read as hex without a 0x prefix, for example /pid=C633 gives
                     // 50739.
                     strhexpid = CommandlineArgs[i].Substring(s_pid.Length);
                     continue;
@@ -121,9 +121,12 @@ namespace BriteZa.VirtualLCD
 
             try
             {
-                // An abandoned mutex from a crashed copy throws here; the catch leaves fOk false
-                // and the loop below retries.
+                // An abandoned mutex from a crashed copy throws here, and is owned all the same.
                 fOk = m_mutex.WaitOne(0);
+            }
+            catch (AbandonedMutexException)
+            {
+                fOk = true;
             }
             catch
             {
@@ -143,6 +146,10 @@ namespace BriteZa.VirtualLCD
                     try
                     {
                         fOk = m_mutex.WaitOne(10);
+                    }
+                    catch (AbandonedMutexException)
+                    {
+                        fOk = true;
                     }
                     catch
                     {
@@ -258,10 +265,11 @@ namespace BriteZa.VirtualLCD
                     // unregister this process as last process of this host
                     try
                     {
-                        // WaitOne(0) is re-entrant for the owning thread, so the host can take and
-                        // release it here.
-                        if (m_mutex != null && m_mutex.WaitOne(0))
+                        // The host owns the mutex once, from startup, and releases it once; another
+                        // copy owns nothing, and its ReleaseMutex throws ApplicationException.
+                        try
                         { m_mutex.ReleaseMutex(); }
+                        catch (ApplicationException) { }
 
                         m_mutex.Close();
                     }
@@ -359,16 +367,18 @@ namespace BriteZa.VirtualLCD
                 {
                     var info = new FileInfo(filename);
                     // The watcher is created before deleting so a late delete is not missed.
-                    var watcher = new FileSystemWatcher(info.Directory.FullName, info.Name);
-
-                    System.IO.File.Delete(filename);
-                    fAnyDeleted = true;
-
-                    // Delete can return while the file is still pending removal; wait until it is
-                    // really gone before settings are reloaded.
-                    if (File.Exists(filename))
+                    using (var watcher = new FileSystemWatcher(info.Directory.FullName, info.Name))
                     {
-                        watcher.WaitForChanged(WatcherChangeTypes.Deleted);
+                        System.IO.File.Delete(filename);
+                        fAnyDeleted = true;
+
+                        // Delete can return while the file is still pending removal; wait until it
+                        // is really gone before settings are reloaded, checking again after each
+                        // short wait so a deletion that ends before a wait begins is not missed.
+                        while (File.Exists(filename))
+                        {
+                            watcher.WaitForChanged(WatcherChangeTypes.Deleted, 250);
+                        }
                     }
                 }
             }

@@ -64,15 +64,14 @@ namespace BriteZa.VirtualLCD
                 var helper = new WindowInteropHelper(this);
                 if (helper.Handle != IntPtr.Zero)
                     HwndSource.FromHwnd(helper.Handle).RemoveHook(WndProc);
-
-                // Only empties the map; the windows are closed in OnClosed.
-                huds.Clear();
             }
         }
 
         protected override void OnClosed(EventArgs e)
         {
             CloseVirtualLCDs();
+            // Emptied only after its windows are closed.
+            huds.Clear();
 
             base.OnClosed(e);
             Dispose();

@@ -59,15 +59,17 @@ namespace BriteZa.VirtualLCD
         static void ngen(string parameters, bool waitForExit)
         {
             string ngenPath = Path.Combine(RuntimeEnvironment.GetRuntimeDirectory(), "ngen.exe");
-            Process proc = new Process();
-            proc.StartInfo.FileName = ngenPath;
-            proc.StartInfo.Arguments = parameters;
-            proc.StartInfo.UseShellExecute = false;
-            proc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-            proc.StartInfo.CreateNoWindow = true;
-            proc.Start();
+            using (Process proc = new Process())
+            {
+                proc.StartInfo.FileName = ngenPath;
+                proc.StartInfo.Arguments = parameters;
+                proc.StartInfo.UseShellExecute = false;
+                proc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                proc.StartInfo.CreateNoWindow = true;
+                proc.Start();
 
-            if (waitForExit) proc.WaitForExit();
+                if (waitForExit) proc.WaitForExit();
+            }
         }
 
         protected override void Dispose(bool disposing)

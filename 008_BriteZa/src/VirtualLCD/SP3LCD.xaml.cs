@@ -254,8 +254,7 @@ namespace BriteZa.VirtualLCD
         /// <summary>
         /// Returns true when the two images differ. Same reference, or both null, count as
         /// unchanged; a null on one side, a different size or pixel format, or a non-Bitmap image
-        /// count as changed. Two bitmaps of equal size and format are treated as unchanged without
-        /// comparing pixels.
+        /// count as changed. Two bitmaps of equal size and format differ when any pixel does.
         /// </summary>
         private bool Compare(System.Drawing.Image left, System.Drawing.Image right)
         {
@@ -286,6 +285,11 @@ namespace BriteZa.VirtualLCD
             {
                 return true;
             }
+
+            for (int y = 0; y < leftBM.Height; y++)
+                for (int x = 0; x < leftBM.Width; x++)
+                    if (leftBM.GetPixel(x, y).ToArgb() != rightBM.GetPixel(x, y).ToArgb())
+                        return true;
 
             return false;
         }
@@ -410,9 +414,13 @@ namespace BriteZa.VirtualLCD
                 param.Param[0] = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.SaveFlag, (long)System.Drawing.Imaging.EncoderValue.Flush);
                 masterBitmap.SaveAdd(param);
 
-                // This disposes the last image in the caller's array, so that array must not be
+                // This disposes every image in the caller's array, so that array must not be
                 // used again after the call.
                 masterBitmap.Dispose();
+                for (index = 0; index < images.Length - 1; index++)
+                {
+                    images[index].Dispose();
+                }
 
                 // Rewinding is required: WriteFile only writes a stream whose Position is 0.
                 stream.Position = 0;

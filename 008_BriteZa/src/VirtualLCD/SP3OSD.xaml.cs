@@ -14,8 +14,8 @@ namespace BriteZa.VirtualLCD
     public partial class SP3OSD : HeadUpDisplay
     {
         /// <summary>
-        /// Product id passed to the base display so it answers only for this device; 50739 is the
-        /// same value as 0xC629.
+        /// Product id passed to the base display so it answers only for this device; 50739 is
+        /// 0xC633, the product id SP3LCD shows too.
         /// </summary>
         const int pid = 50739;
 

@@ -11,7 +11,7 @@ namespace BriteZa.VirtualLCD
     {
 
         /// <summary>
-        /// 0xC629 is 50739, the same product id as SP3OSD.
+        /// 0xC629 is 50729, a product id of its own (SP3OSD has 0xC633).
         /// </summary>
         public SPProOSD() : base(0xC629)
         {
