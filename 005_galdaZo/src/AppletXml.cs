@@ -150,8 +150,9 @@ namespace _galdaZo
             {
                 MessageBox.Show("AppletXml: Missing element: " + ex.Message);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show("AppletXml: " + ex.Message, "galdaZo");
             }
         }
 

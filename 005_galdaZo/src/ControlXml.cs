@@ -103,8 +103,9 @@ namespace _galdaZo
             {
                 MessageBox.Show("galdaZo: Missing element: " + ex.Message);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show("galdaZo: " + ex.Message, "galdaZo");
             }
         }
 
@@ -242,6 +243,7 @@ namespace _galdaZo
 
         private Boolean showAtStartup;
         private String showAtStartupText;
-        public List<Applet> AppletList;
+        // Empty, not null, when the settings file could not be read.
+        public List<Applet> AppletList = new List<Applet>();
     }
 }

@@ -42,13 +42,18 @@ namespace _galdaZo
 
         protected override void OnMouseEnter(EventArgs e)
         {
+            // The icon shown before is released, with the file it holds open; so below too.
+            Image shown = Image;
             Image = Image.FromFile(applet.IconSelectedFileName);
+            shown.Dispose();
             this.Cursor = Cursors.Hand;
         }
 
         protected override void OnMouseLeave(EventArgs e)
         {
+            Image shown = Image;
             Image = Image.FromFile(applet.IconFileName);
+            shown.Dispose();
             this.Cursor = Cursors.Default;
         }
 
@@ -58,13 +63,17 @@ namespace _galdaZo
             {
                 // Only the left button shows the pressed icon, but MouseUp restores the hover icon
                 // for any button.
+                Image shown = Image;
                 Image = Image.FromFile(applet.IconPressedFileName);
+                shown.Dispose();
             }
         }
 
         private void _galdaZoButton_MouseUp(object sender, MouseEventArgs e)
         {
+            Image shown = Image;
             Image = Image.FromFile(applet.IconSelectedFileName);
+            shown.Dispose();
         }
 
         private void _galdaZoButton_MouseClick(object sender, MouseEventArgs e)
@@ -83,11 +92,11 @@ namespace _galdaZo
                     if (applet.Arguments != null)
                     {
                         startInfo.Arguments = applet.Arguments;
-                        Process.Start(startInfo);
+                        Process.Start(startInfo)?.Dispose();
                     }
                     else
                     {
-                        Process.Start(startInfo);
+                        Process.Start(startInfo)?.Dispose();
                     }
                 }
                 catch (Exception ex)

@@ -63,6 +63,24 @@ namespace Tests.GaldaZo
                 Assert.Equal(new Point(24, 214), buttons[3].Location);
                 Assert.Contains(form.Controls.OfType<Label>(), l => l.Text == "Show at system startup");
             }
+            // A settings file that does not parse is reported, and the panel starts empty.
+            Directory.CreateDirectory(Path.GetDirectoryName(userFile));
+            File.WriteAllText(userFile, "<Control>");
+            var reported = new System.Collections.Generic.List<string>();
+            var closer = new System.Windows.Forms.Timer { Interval = 100 };
+            closer.Tick += (s, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                {
+                    reported.Add(box.Text);
+                    box.Close();
+                }
+            };
+            closer.Start();
+            using (var form = Started())
+                Assert.Empty(Buttons(form));
+            closer.Stop();
+            Assert.Equal(new[] { "galdaZo" }, reported);
         }
 
         class ClickableButton : _galdaZoButton
