@@ -151,9 +151,11 @@ namespace _3DDemo
                 // overrides it only when present and non-empty. A missing key or value throws, and
                 // the catch keeps the default.
                 Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture;
-                subkey = rkHKLM.OpenSubKey(TRAINER_REGKEY);
-                s = subkey.GetValue("CurrentLocale").ToString();
-                subkey.Close();
+                // The key is closed also when the value is missing.
+                using (subkey = rkHKLM.OpenSubKey(TRAINER_REGKEY))
+                {
+                    s = subkey.GetValue("CurrentLocale").ToString();
+                }
                 if (s.Length > 0)
                 {
                     Thread.CurrentThread.CurrentUICulture = new CultureInfo(s);
@@ -1487,6 +1489,7 @@ namespace _3DDemo
                    rectangle.Y += 1;
                    rectangle.Height -=1;
                    offScreenDC.FillRectangle(fillBrush, rectangle);
+                   fillBrush.Dispose();
                 }
 
                 // White divider lines are drawn at the left edge of bars 1 to 5, so there is no
@@ -1505,6 +1508,7 @@ namespace _3DDemo
 
             // Copy the off-screen bitmap to the screen
             g.DrawImage(offScreenBmp, 0, 0);
+            g.Dispose();
         }
 
         private void panelModel_SizeChanged(object sender, System.EventArgs e)
@@ -1742,6 +1746,9 @@ namespace _3DDemo
             {
                 // Zero width or height is skipped, because a Bitmap cannot be created with a zero
                 // size. The old bitmap stays in use until then.
+                // The bitmap and its Graphics for the old size are released first.
+                offScreenDC?.Dispose();
+                offScreenBmp?.Dispose();
                 offScreenDC = null;
                 offScreenBmp = null;
                 offScreenBmp = new Bitmap(panelFeedbackMeter.ClientSize.Width, panelFeedbackMeter.ClientSize.Height);
