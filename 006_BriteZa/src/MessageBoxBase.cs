@@ -57,10 +57,10 @@ namespace briteza
                 {
                     workingArea = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea;
                 }
-                // Working area 1920x1080 with a 400x100 window gives x = (1920-400)/2 = 760 and y
-                // = (540-100)/2 = 220.
-                var screenCenterAboveMid = new System.Windows.Point((workingArea.Width - Width)/2,
-                                                                   (workingArea.Height/2 - Height)/2);
+                // Working area 1920x1080 at (0, 0) with a 400x100 window gives x = (1920-400)/2 =
+                // 760 and y = (540-100)/2 = 220; a working area elsewhere adds its left and top.
+                var screenCenterAboveMid = new System.Windows.Point(workingArea.Left + (workingArea.Width - Width)/2,
+                                                                   workingArea.Top + (workingArea.Height/2 - Height)/2);
                 screenPos = PointFromScreen(screenCenterAboveMid);
             }
 
