@@ -1137,8 +1137,7 @@ namespace _3DDemo
             if ((tabControl1.SelectedIndex != 0) && (m_uint_RC != 0))
             {
                 // get the width and height of rendering surface
-                Size size1 = panelModel.ClientSize;
-                OpenGL.WGL.OpenGLDraw(size1.Width, panelModel.ClientSize.Height, m_uint_DC, Magellan.mathFrame , oglDrawFlag);
+                OpenGL.WGL.OpenGLDraw(panelModel.ClientSize.Width, panelModel.ClientSize.Height, m_uint_DC, Magellan.mathFrame, oglDrawFlag);
             }
         }
 
@@ -1196,10 +1195,9 @@ namespace _3DDemo
                         Magellan.UpdateTransformMatrix(magellanEvent);
 
                         // get the width and height of rendering surface
-                        Size size1 = panelModel.ClientSize;
                         // A nonzero return from the draw call means the current game target was
                         // reached, so the game moves to its next stage.
-                        if (OpenGL.WGL.OpenGLDraw(size1.Width, panelModel.ClientSize.Height,
+                        if (OpenGL.WGL.OpenGLDraw(panelModel.ClientSize.Width, panelModel.ClientSize.Height,
                                                 m_uint_DC, Magellan.mathFrame, oglDrawFlag) != 0)
                         {
                             nextGameStage();
@@ -1243,7 +1241,7 @@ namespace _3DDemo
             total = badMotionTotalCnt;
 
             // count exceptions
-            for (i = 0; i < (int)6; i++)
+            for (i = 0; i < 6; i++)
             {
                 // An axis counts as wrong only beyond ±1100. Values of exactly ±1100 pass.
                 if (motions[i] > 1100 || motions[i] < -1100)
@@ -1306,7 +1304,7 @@ namespace _3DDemo
             bestScore = 0;
             // Pick the wrong axis with the most hits. On a tie, the lower index wins; if all
             // counts are zero, index 0 is used.
-            for (i=0; i<(int) 6; i++) {
+            for (i=0; i<6; i++) {
                 if (badMotionCounts[i] > bestScore) {
                    bestIdx = i;
                    bestScore = badMotionCounts[i];
@@ -1514,8 +1512,7 @@ namespace _3DDemo
         private void panelModel_SizeChanged(object sender, System.EventArgs e)
         {
             // get the width and height of rendering surface
-            Size size1 = panelModel.ClientSize;
-            Magellan.SetWindowSize(size1.Width,panelModel.ClientSize.Height);
+            Magellan.SetWindowSize(panelModel.ClientSize.Width, panelModel.ClientSize.Height);
         }
 
         private void menuItemExit_Click(object sender, System.EventArgs e)
@@ -1566,8 +1563,7 @@ namespace _3DDemo
             }
 
             // Determine the extents of the 3D rendering panel
-            Size size1 = panelModel.ClientSize;
-            Magellan.SetWindowSize(size1.Width, panelModel.ClientSize.Height);
+            Magellan.SetWindowSize(panelModel.ClientSize.Width, panelModel.ClientSize.Height);
 
             // initialize window size
             size3DWindow();
@@ -2027,8 +2023,7 @@ namespace _3DDemo
             // get the width and height of rendering surface
             size3DWindow();
 
-            Size size1 = panelModel.ClientSize;
-            Magellan.SetWindowSize(size1.Width, panelModel.ClientSize.Height);
+            Magellan.SetWindowSize(panelModel.ClientSize.Width, panelModel.ClientSize.Height);
 
             // Create the 3D Panel
             OpenGL.WGL.DemoInitOpenGL((UInt32)panelModel.Handle.ToInt32(), ref m_uint_DC, ref m_uint_RC);
@@ -2178,8 +2173,7 @@ namespace _3DDemo
 
             // Restore 
             setOglGhostFlag(true);
-            Size size1 = panelModel.ClientSize;
-            OpenGL.WGL.ShowMotionPath(size1.Width, panelModel.ClientSize.Height, m_uint_DC,
+            OpenGL.WGL.ShowMotionPath(panelModel.ClientSize.Width, panelModel.ClientSize.Height, m_uint_DC,
                                       Magellan.mathFrame, oglDrawFlag, gameStage);
             if (gameStage != 0)
             {

@@ -23,7 +23,7 @@ namespace _3Dx
         /// <summary>What the page teaches: the tab index plus one.</summary>
         public enum MotionData { Start = 1, PanUD, PanLR, Zoom, RotY, RotX, RotZ, AllActive, Finish }
 
-        public enum DeviceType { Device0, Device1, Device2, Device3, Device4, none = -1 }
+        public enum DeviceType { SpaceBall, SpaceMouse, CadMan, Traveler, SpacePilot, none = -1 }
 
         public struct MagellanEvent
         {
@@ -63,7 +63,7 @@ namespace _3Dx
         {
             int type;
             return int.TryParse(Environment.GetEnvironmentVariable("MAGELLAN_DEVICE"), out type) && type >= 0 && type <= 4
-                ? (DeviceType)type : DeviceType.Device0;
+                ? (DeviceType)type : DeviceType.SpaceBall;
         }
 
         public static void SetWindowSize(int width, int height)
