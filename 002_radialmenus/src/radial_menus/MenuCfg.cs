@@ -138,7 +138,7 @@ namespace radial_menus
                     if (!navigator.MoveToFollowing("Menu", ""))
                         return;
                     data = new MenuData();
-                    data.Style = (string)navigator.SelectSingleNode("Style")?.Value ?? "";
+                    data.Style = navigator.SelectSingleNode("Style")?.Value ?? "";
                     XPathNavigator gestures = navigator.SelectSingleNode("Gestures");
                     data.Gestures = gestures != null && gestures.ValueAsBoolean;
                     foreach (XPathNavigator button in navigator.Select("Button"))

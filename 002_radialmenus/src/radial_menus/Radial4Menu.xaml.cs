@@ -74,7 +74,7 @@ namespace radial_menus
             const double fuzz = 2.0;
             // The pointer is measured from the menu centre, with the angle test done in unscaled
             // layout units.
-            Point center = new Point((double)Width / 2, (double)Height / 2);
+            Point center = new Point(Width / 2, Height / 2);
             Vector v = pt - center;
             Vector vCenterRadius = new Vector(m_dimensions.centerRadius, 0);
             // The centre radius is passed through the LayoutTransform so hit testing still matches
