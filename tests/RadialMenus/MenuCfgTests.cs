@@ -15,7 +15,7 @@ namespace Tests.RadialMenus
         {
             string dir = null;
             briteza.LcdCfg.GetDir(ref dir);
-            foreach (string shipped in Directory.GetFiles(Path.Combine(TestEnv.Repo, "002_radialmenus", "cfg")))
+            foreach (string shipped in Directory.GetFiles(Path.Combine(TestEnv.Repo, "radial_menus", "cfg")))
                 File.Copy(shipped, Path.Combine(dir, Path.GetFileName(shipped)), true);
             file = Path.Combine(dir, "menucfg.xml");
         }
