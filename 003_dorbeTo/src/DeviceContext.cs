@@ -143,8 +143,7 @@ namespace _dorbeTo
                                                     // reported: -300, 120, 0, 0, 0, 0 give 300.
                                                     data[i] = Math.Abs(BitConverter.ToInt16(values, 2 * i + 1));
                                                 }
-                                                int val = data.Max();
-                                                OnDataReceived(val);
+                                                OnDataReceived(data.Max());
                                             }
                                             break;
                                         }

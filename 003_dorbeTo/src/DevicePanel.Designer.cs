@@ -11,7 +11,7 @@ namespace _dorbeTo
                 components.Dispose();
             }
             if (disposing)
-                _borderColor.Dispose();
+                _borderPen.Dispose();
             base.Dispose(disposing);
         }
 

@@ -16,7 +16,7 @@ namespace _dorbeTo
         public event EventHandler DeleteClicked;
         public event EventHandler DeviceClicked;
 
-        readonly System.Drawing.Pen _borderColor = new System.Drawing.Pen(System.Drawing.Color.FromArgb(217, 217, 217));
+        readonly System.Drawing.Pen _borderPen = new System.Drawing.Pen(System.Drawing.Color.FromArgb(217, 217, 217));
         readonly System.Drawing.Color _backColor = System.Drawing.Color.FromArgb(250, 250, 250);
         readonly System.Drawing.Color _hoverBackColor = System.Drawing.Color.White;
 
@@ -61,7 +61,7 @@ namespace _dorbeTo
                 // shrinking by one keeps the border inside the client area.
                 r.Height -= 1;
                 r.Width -= 1;
-                e.Graphics.DrawRectangle(_borderColor, r);
+                e.Graphics.DrawRectangle(_borderPen, r);
             }
             else
             {

@@ -69,16 +69,16 @@ namespace _dorbeTo
 
             IsCableConnected = Enum.IsDefined(typeof(DeviceType), Pid);
 
-            // Pid 0xC652 is kept out of IsDR even if ReceiverType defines it, because that PID is
-            // classified through MI and COL below. The UROnly switch turns DR detection off
+            // The universal receiver's Pid is kept out of IsDR although ReceiverType defines it,
+            // because that PID is classified through MI and COL below. The UROnly switch turns DR detection off
             // entirely.
-            IsConnectedToDR = IsDR = (!CmdLineArgs.UROnly && Pid != 0xC652 && Enum.IsDefined(typeof(ReceiverType), Pid));
+            IsConnectedToDR = IsDR = (!CmdLineArgs.UROnly && Pid != (int)ReceiverType.UR && Enum.IsDefined(typeof(ReceiverType), Pid));
 
-            IsConnectedToUR = ((Pid == 0xC652) && (Col == 2));
+            IsConnectedToUR = ((Pid == (int)ReceiverType.UR) && (Col == 2));
 
             // Col of -1 is accepted too, so an MI 04 interface that carries no COL tag still
             // counts as the UR.
-            IsUR = ((Pid == 0xC652) && (Mi == 4) && ((Col == 3) || (Col == -1))); 
+            IsUR = ((Pid == (int)ReceiverType.UR) && (Mi == 4) && ((Col == 3) || (Col == -1))); 
 
             IsReceiver = (IsDR | IsUR);
 

@@ -143,9 +143,9 @@ namespace _dorbeTo
         {
             // Only the UI is updated when the value changes, which avoids an Invoke every 100 ms
             // while progress is idle.
-            if (Percent != (float)OverviewPanel.Instance.Percent)
+            if (Percent != OverviewPanel.Instance.Percent)
             {
-                Percent = (float)OverviewPanel.Instance.Percent;
+                Percent = OverviewPanel.Instance.Percent;
                 SetProgressPercent(Percent);
             }
         }

@@ -126,10 +126,10 @@ namespace _dorbeTo
             StringBuilder sb = new StringBuilder();
             foreach (char c in str)
             {
-                if (c <= "\u007f"[0])
+                if (c <= '\u007f')
                     sb.Append(c);
                 else
-                    sb.Append("\\u" + Convert.ToInt16((short)c) + "?");
+                    sb.Append("\\u" + (short)c + "?");
             }
             return sb.ToString();
         }

@@ -863,12 +863,12 @@ namespace _dorbeTo
                 ReceiverImg.Image = Receiver.Type == ReceiverType.SMW ?
                     Resources.SmartUI_SMW_Receiver : Resources.SmartUI_SMPW_Receiver;
 
-                var devPnl = Receiver.ConnectedDevices;
+                var paired = Receiver.ConnectedDevices;
                 // For a dedicated receiver, the device picture and continue text appear only with
                 // exactly one pairing.
-                if (devPnl.Count == 1)
+                if (paired.Count == 1)
                 {
-                    var device = devPnl[0];
+                    var device = paired[0];
 
                     var pb = DevicePanel.GetDevicePictureBox(device.Type);
                     pb.Location = new Point(268, 212);
