@@ -1,4 +1,4 @@
-// Stand-in for the Win32 calls of 003_dorbeTo (kernel32, hid, user32, setupapi, cfgmgr32), compiled
+// Stand-in for the Win32 calls of _dorbeTo (kernel32, hid, user32, setupapi, cfgmgr32), compiled
 // in place of NativeMethods.Win32.cs off Windows. They work on the simulated bus of ReceiverBus.cs.
 using System;
 using System.Linq;

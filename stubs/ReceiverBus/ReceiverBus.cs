@@ -1,4 +1,4 @@
-// Stand-in for the Windows device stack and the wireless receivers of 003_dorbeTo (compiled into
+// Stand-in for the Windows device stack and the wireless receivers of _dorbeTo (compiled into
 // that program off Windows, in place of its Win32 imports; see NativeMethods.Bus.cs). It simulates
 // a bus of receivers read from the scenario file named by DORBETO_SCENARIO, one statement a line:
 //   receiver UR|SMW|SMPW VERSION [slots N] [error]   a receiver (UR: universal, 5 slots unless said)

@@ -1,4 +1,4 @@
-/* Stand-in for the receiver firmware library "devupdate" of 003_dorbeTo. It holds no firmware:
+/* Stand-in for the receiver firmware library "devupdate" of _dorbeTo. It holds no firmware:
    its version comes from the "firmware X.YY" line of the scenario file named by DORBETO_SCENARIO
    (1.11 without one), and flashing writes the progress into *percent during the call, then leaves
    "<scenario>.flashed" with that version for the simulated receiver (a "flashfail N" line makes
