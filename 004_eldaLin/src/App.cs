@@ -65,12 +65,10 @@ namespace _eldaLin
             {
                 if ( CommandlineArgs[i].StartsWith( portParamName, StringComparison.OrdinalIgnoreCase ) )
                 {
-                    int     nameIdx = CommandlineArgs[i].Substring( portParamName.Length ).LastIndexOf( '\\' ) + 1;
                     // do nothing since we don't have x and y anymore
                 }
                 else if ( CommandlineArgs[i].StartsWith( langName, StringComparison.OrdinalIgnoreCase ) )
                 {
-                    string          langString    = CommandlineArgs[i].Substring( langName.Length );
                     // do nothing since we don't to deal with language anymore.
                 }
                 else if ( CommandlineArgs[i].StartsWith( pidParamName, StringComparison.OrdinalIgnoreCase ) )
@@ -102,7 +100,7 @@ namespace _eldaLin
             }
 
             // wait until either the mutex is acquired or the window of a running instance is found
-            windowHandle = new IntPtr( 0 );
+            windowHandle = IntPtr.Zero;
 
             // The first argument is false, so the mutex is never owned at creation. Ownership
             // comes only from the WaitOne calls below.
@@ -178,11 +176,11 @@ namespace _eldaLin
             if ( action == ActionType.Show )
             {
                 // The pid travels as wParam, so the receiving window can tell who asked.
-                NativeMethods.PostMessage( windowHandle, (NativeMethods.WindowMessages)(int)wm_ShowWindow, (IntPtr)id, (IntPtr)0);
+                NativeMethods.PostMessage( windowHandle, (NativeMethods.WindowMessages)wm_ShowWindow, (IntPtr)id, IntPtr.Zero);
             }
             else if ( action == ActionType.Hide )
             {
-                NativeMethods.PostMessage( windowHandle, (NativeMethods.WindowMessages)(int)wm_HideWindow, (IntPtr)id, (IntPtr)0 );
+                NativeMethods.PostMessage( windowHandle, (NativeMethods.WindowMessages)wm_HideWindow, (IntPtr)id, IntPtr.Zero );
             }
 
 			// only exit when the UI instance is already running. Otherwise
@@ -256,7 +254,7 @@ namespace _eldaLin
             {
                 // Opening the user-level configuration is done only to see whether it throws. The
                 // result is not used.
-                var config = ConfigurationManager.OpenExeConfiguration( ConfigurationUserLevel.PerUserRoamingAndLocal );
+                ConfigurationManager.OpenExeConfiguration( ConfigurationUserLevel.PerUserRoamingAndLocal );
             } 
             catch ( ConfigurationErrorsException e ) 
             {

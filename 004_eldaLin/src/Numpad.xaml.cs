@@ -43,8 +43,6 @@ namespace _eldaLin
                 return NativeMethods.CallNextHookEx(m_hHook, nCode, wParam, lParam);
             }
 
-            NativeMethods.MSLLHookStruct mouseHookStruct = (NativeMethods.MSLLHookStruct)Marshal.PtrToStructure(lParam, typeof(NativeMethods.MSLLHookStruct));
-
             // Read the handle once, so the call below passes on the value seen on entry even if
             // Dispose clears the field meanwhile.
             IntPtr hHook = m_hHook;
@@ -279,7 +277,7 @@ namespace _eldaLin
                     NativeMethods.GetGUIThreadInfo(0, out guiInfo);
 
                     // With no caret window the position worked out so far is kept.
-                    if (guiInfo.hwndCaret != (IntPtr)0)
+                    if (guiInfo.hwndCaret != IntPtr.Zero)
                     {
                         // The caret's bottom-left corner, so the pad opens just below the text
                         // being typed.
@@ -433,10 +431,10 @@ namespace _eldaLin
             // The low byte is the virtual-key code for ch in the current layout, and the high byte
             // is the shift state it needs.
             short iKeyScanCode = NativeMethods.VkKeyScanEx(ch, NativeMethods.GetKeyboardLayout(0));
-            int iKeyASCIICode = (iKeyScanCode & 0xFF);
+            int iKeyVirtualCode = (iKeyScanCode & 0xFF);
             int iKeyModifiers = (iKeyScanCode & 0xFF00) >> 8;
 
-            NativeMethods.ScanCodeShort Keystroke = (NativeMethods.ScanCodeShort)(short)NativeMethods.MapVirtualKeyEx((uint)iKeyASCIICode, NativeMethods.MAPVK.VK_TO_VSC_EX, NativeMethods.GetKeyboardLayout(0));
+            NativeMethods.ScanCodeShort Keystroke = (NativeMethods.ScanCodeShort)NativeMethods.MapVirtualKeyEx((uint)iKeyVirtualCode, NativeMethods.MAPVK.VK_TO_VSC_EX, NativeMethods.GetKeyboardLayout(0));
 
             // Only bit 0x01, Shift, is checked here.
             if ((iKeyModifiers & 0x01) == 0)
@@ -446,7 +444,7 @@ namespace _eldaLin
             }
             else
             {
-                NativeMethods.ScanCodeShort ScanKeyShift = (NativeMethods.ScanCodeShort)(short)NativeMethods.MapVirtualKeyEx((uint)System.Windows.Forms.Keys.ShiftKey, NativeMethods.MAPVK.VK_TO_VSC_EX, NativeMethods.GetKeyboardLayout(0));
+                NativeMethods.ScanCodeShort ScanKeyShift = (NativeMethods.ScanCodeShort)NativeMethods.MapVirtualKeyEx((uint)System.Windows.Forms.Keys.ShiftKey, NativeMethods.MAPVK.VK_TO_VSC_EX, NativeMethods.GetKeyboardLayout(0));
 
                 // Shift wraps the key: pressed first and released last, so the target sees the
                 // shifted character and Shift is not left down.
@@ -471,7 +469,7 @@ namespace _eldaLin
                     {
                         ki = new NativeMethods.KEYBDINPUT
                         {
-                            wVk = (short)(int)key,
+                            wVk = (short)key,
                             wScan = NativeMethods.ScanCodeShort.LBUTTON,
                             dwFlags = new NativeMethods.KEYEVENTF(),
                         }
@@ -493,7 +491,7 @@ namespace _eldaLin
                     {
                         ki = new NativeMethods.KEYBDINPUT
                         {
-                            wVk = (short)(int)key,
+                            wVk = (short)key,
                             wScan = NativeMethods.ScanCodeShort.LBUTTON,
                             dwFlags = NativeMethods.KEYEVENTF.KEYUP,
                         }
@@ -623,11 +621,9 @@ namespace _eldaLin
 
         private void wndNumpad_Closing(object sender, CancelEventArgs e)
         {
-            Point position = new Point(Left, Top);
-            Properties.Settings.Default.Position = position;
+            Properties.Settings.Default.Position = new Point(Left, Top);
 
-            Point sz = new Point(Width, Height);
-            Properties.Settings.Default.Size = sz;
+            Properties.Settings.Default.Size = new Point(Width, Height);
 
             Properties.Settings.Default.Save();
         }
