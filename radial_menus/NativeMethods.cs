@@ -35,16 +35,6 @@ namespace briteza
             public int y;
         }
 
-        [StructLayout(LayoutKind.Sequential)]
-        internal struct MSLLHookStruct
-        {
-            public POINT pt;
-            public uint mouseData;
-            public uint flags;
-            public uint time;
-            public IntPtr dwExtraInfo;
-        }
-
         [DllImport("user32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
         internal static extern uint RegisterWindowMessage(string lpString);
 
