@@ -18,11 +18,11 @@ namespace _galdaZo
             InitializeComponent();
 
 
-            foreach (Applet will in control.AppletList)
+            foreach (Applet listed in control.AppletList)
             {
                 // Labels are listed because AddApplet finds the applet by label.
-                if (!will.Enabled)
-                    AppletListBox.Items.Add(will.Label);
+                if (!listed.Enabled)
+                    AppletListBox.Items.Add(listed.Label);
             }
         }
 

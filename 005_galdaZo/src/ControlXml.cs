@@ -112,9 +112,9 @@ namespace _galdaZo
         public Int32 NumberOfEnabledApplets()
         {
             Int32 nEnabled = 0;
-            foreach (Applet will in AppletList)
+            foreach (Applet listed in AppletList)
             {
-                if (will.Enabled)
+                if (listed.Enabled)
                     nEnabled++;
             }
             return nEnabled;
@@ -125,11 +125,11 @@ namespace _galdaZo
         /// </summary>
         public void DeleteApplet(Applet applet)
         {
-            foreach (Applet will in AppletList)
+            foreach (Applet listed in AppletList)
             {
-                if (will.Label == applet.Label)
+                if (listed.Label == applet.Label)
                 {
-                    will.Enabled = false;
+                    listed.Enabled = false;
                     Save();
                     return;
                 }
@@ -138,11 +138,11 @@ namespace _galdaZo
 
         public void AddApplet(String appletLabel)
         {
-            foreach (Applet will in AppletList)
+            foreach (Applet listed in AppletList)
             {
-                if (will.Label == appletLabel)
+                if (listed.Label == appletLabel)
                 {
-                    will.Enabled = true;
+                    listed.Enabled = true;
                     Save();
                     return;
                 }
@@ -230,12 +230,12 @@ namespace _galdaZo
         /// </summary>
         public Applet GetNextApplet(ref Int32 lastAppletPos)
         {
-            foreach (Applet will in AppletList)
+            foreach (Applet listed in AppletList)
             {
-                if (will.Enabled && will.Position > lastAppletPos)
+                if (listed.Enabled && listed.Position > lastAppletPos)
                 {
-                    lastAppletPos = will.Position;
-                    return will;
+                    lastAppletPos = listed.Position;
+                    return listed;
                 }
             }
             return null;

@@ -122,11 +122,11 @@ namespace _galdaZo
             this.Text = "dravaNo Home";
             this.TransparencyKey = System.Drawing.Color.Magenta;
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this._galdaZoForm_FormClosing);
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.Load += new System.EventHandler(this._galdaZoForm_Load);
             this.MouseClick += new System.Windows.Forms.MouseEventHandler(this._galdaZoForm_MouseClick);
-            this.MouseDown += new System.Windows.Forms.MouseEventHandler(this.Form1_MouseDown);
-            this.MouseMove += new System.Windows.Forms.MouseEventHandler(this.Form1_MouseMove);
-            this.MouseUp += new System.Windows.Forms.MouseEventHandler(this.Form1_MouseUp);
+            this.MouseDown += new System.Windows.Forms.MouseEventHandler(this._galdaZoForm_MouseDown);
+            this.MouseMove += new System.Windows.Forms.MouseEventHandler(this._galdaZoForm_MouseMove);
+            this.MouseUp += new System.Windows.Forms.MouseEventHandler(this._galdaZoForm_MouseUp);
             ((System.ComponentModel.ISupportInitialize)(this.CloseBoxButton)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.ShowAtStartupCheckBoxPictureBox)).EndInit();
             this._galdaZoContextMenuStrip.ResumeLayout(false);

@@ -91,7 +91,7 @@ namespace _galdaZo
             this.Invalidate();
         }
 
-        private void Form1_Load(object sender, EventArgs e)
+        private void _galdaZoForm_Load(object sender, EventArgs e)
         {
             // ControlFile stays null until Load runs. The checkbox and context menu handlers
             // depend on it.
@@ -169,7 +169,7 @@ namespace _galdaZo
             }
         }
 
-        private void Form1_MouseDown(object sender, MouseEventArgs e)
+        private void _galdaZoForm_MouseDown(object sender, MouseEventArgs e)
         {
             if (e.Button == System.Windows.Forms.MouseButtons.Left)
             {
@@ -180,7 +180,7 @@ namespace _galdaZo
             }
         }
 
-        private void Form1_MouseMove(object sender, MouseEventArgs e)
+        private void _galdaZoForm_MouseMove(object sender, MouseEventArgs e)
         {
             if (this.mouseDown)
             {
@@ -191,7 +191,7 @@ namespace _galdaZo
             }
         }
 
-        private void Form1_MouseUp(object sender, MouseEventArgs e)
+        private void _galdaZoForm_MouseUp(object sender, MouseEventArgs e)
         {
             this.mouseDown = false;
         }
