@@ -1,4 +1,4 @@
-/* Stand-in for the user32 calls of 005_galdaZo under Mono (no Windows window manager here).
+/* Stand-in for the user32 calls of _galdaZo under Mono (no Windows window manager here).
    Mono maps user32.dll to this library through the <dllmap> in the program's App.config. */
 #include <stddef.h>
 

@@ -21,7 +21,7 @@ namespace Tests.GaldaZo
         public PanelTests()
         {
             TestEnv.EnglishUI();
-            home = TestEnv.CopyOf("005_galdaZo/data") + Path.DirectorySeparatorChar;
+            home = TestEnv.CopyOf("_galdaZo/data") + Path.DirectorySeparatorChar;
             Registry.SetValue(HomeKey, "Home Directory", home);
             userFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "dravaNo", "3DxWare", "galdaZo", "galdaZo.xml");
             File.Delete(userFile);

@@ -11,7 +11,7 @@ namespace Tests.GaldaZo
     /// <summary>The rules the panel's jobs rest on: applet order, command building, culture fallback.</summary>
     public class RuleTests
     {
-        readonly string home = TestEnv.CopyOf("005_galdaZo/data");
+        readonly string home = TestEnv.CopyOf("_galdaZo/data");
         string dir => Path.Combine(home, "galdaZo") + Path.DirectorySeparatorChar;
 
         public RuleTests() => TestEnv.EnglishUI();
