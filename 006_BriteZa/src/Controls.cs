@@ -22,7 +22,7 @@ namespace BriteZa
         public MessageBoxResult MessageBox(IntPtr hwnd, string message, string title, MessageBoxStyle style)
         {
             MessageBoxResult result = BriteZa.MessageBoxResult.OK;
-            IntPtr iodispatch = new IntPtr();
+            IntPtr iodispatch = IntPtr.Zero;
 
             try
             {
@@ -35,18 +35,18 @@ namespace BriteZa
                         System.Type t = Marshal.GetTypeFromCLSID(new Guid("FD7EB02D-27AE-401E-8913-5CEA091D39F9"));
                         translator = (BriteZa.ProfileServer.Translator)Activator.CreateInstance(t);
 
-                        briteza.MessageBox tdxmessagebox = new briteza.MessageBox(translator.tr(message, "", -1), style);
+                        briteza.MessageBox messageBox = new briteza.MessageBox(translator.tr(message, "", -1), style);
                         // The nested frame pumps messages until Closed clears Continue, which
                         // happens after the fade-out. Only then does the thread finish and run the
                         // cleanup.
                         DispatcherFrame frame = new DispatcherFrame(true);
 
-                        tdxmessagebox.Closed += delegate (object sender, EventArgs e)
+                        messageBox.Closed += delegate (object sender, EventArgs e)
                         {
                             frame.Continue = false;
                         };
 
-                        tdxmessagebox.Show(hwnd);
+                        messageBox.Show(hwnd);
                         Dispatcher.PushFrame(frame);
                     }
                     catch (SystemException e)
@@ -72,7 +72,7 @@ namespace BriteZa
                 // The reference is taken after the thread is built. If Start throws, the catch
                 // below releases it.
                 iodispatch = Marshal.GetIDispatchForObject(this);
-                thread.Start((object)iodispatch);
+                thread.Start(iodispatch);
             }
             catch
             {

@@ -3,7 +3,7 @@ using System.Windows;
 namespace briteza
 {
     /// <summary>
-    /// Interaction logic for BritezaMessageBox.xaml
+    /// Interaction logic for MessageBox.xaml
     /// </summary>
     internal partial class MessageBox : MessageBoxBase
     {

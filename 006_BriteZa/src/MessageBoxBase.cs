@@ -40,19 +40,19 @@ namespace briteza
                 {
                     // Client width 800 gives x = 400. r.top is 0 for a client rect, so y = 200.
                     // Both are converted to screen coordinates next.
-                    var offScreen = new NativeMethods.POINT((r.right - r.left) / 2, r.top + 200);
-                    NativeMethods.ClientToScreen(hwnd, ref offScreen);
-                    var gamePos = new System.Windows.Point(offScreen.x - Width / 2, offScreen.y);
-                    screenPos = PointFromScreen(gamePos);
+                    var anchor = new NativeMethods.POINT((r.right - r.left) / 2, r.top + 200);
+                    NativeMethods.ClientToScreen(hwnd, ref anchor);
+                    var target = new System.Windows.Point(anchor.x - Width / 2, anchor.y);
+                    screenPos = PointFromScreen(target);
                 }
             }
 
             if (hwnd == System.IntPtr.Zero)
             {
                 // This picks the monitor under the window's own top-left corner.
-                var mousePos = PointToScreen(new System.Windows.Point(0, 0));
-                var mouseOnScreen = new System.Drawing.Point((int)mousePos.X, (int)mousePos.Y);
-                var workingArea = System.Windows.Forms.Screen.FromPoint(mouseOnScreen).WorkingArea;
+                var origin = PointToScreen(new System.Windows.Point(0, 0));
+                var originOnScreen = new System.Drawing.Point((int)origin.X, (int)origin.Y);
+                var workingArea = System.Windows.Forms.Screen.FromPoint(originOnScreen).WorkingArea;
                 if (workingArea.IsEmpty)
                 {
                     workingArea = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea;
