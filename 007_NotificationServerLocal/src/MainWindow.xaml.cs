@@ -231,7 +231,7 @@ namespace NotificationServer_Local
                                 ta.Buttons.Insert(btnIndex++, buttonActivation);
                                 break;
                             case "OpenURL":
-                                string urlString = actionNode.SelectSingleNode("URL").InnerText; ;
+                                string urlString = actionNode.SelectSingleNode("URL").InnerText;
                                 urlString = ph.Translate(urlString);
                                 urlString = LocalizeString(urlString);
                                 ToastButton buttonUrl = new ToastButton(nodeText, urlString);

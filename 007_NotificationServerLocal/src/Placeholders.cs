@@ -19,7 +19,7 @@ namespace NotificationServer_Local
             theDictionary = new Dictionary<string, string>();
 
             // https://docs.microsoft.com/en-us/dotnet/api/system.environment.osversion?view=netframework-4.6.2
-            Add("{OSVersionFull}", System.Environment.OSVersion.VersionString.ToString());
+            Add("{OSVersionFull}", System.Environment.OSVersion.VersionString);
             // With an empty service pack this yields something like "10.0.19045 ", with a trailing
             // space.
             Add("{OSVersion}", System.Environment.OSVersion.Version.Major + "." + System.Environment.OSVersion.Version.Minor + "." +
