@@ -126,8 +126,8 @@ namespace radial_menus
 
                 // As LcdCfg.XmlReader: an unchanged time stamp is skipped, and a failed parse
                 // throws so that the observer retries.
-                DateTime writeTest = File.GetLastWriteTimeUtc(m_filename);
-                if (writeTest == m_lastWrite)
+                DateTime lastWrite = File.GetLastWriteTimeUtc(m_filename);
+                if (lastWrite == m_lastWrite)
                     return;
 
                 MenuData data = null;
@@ -157,7 +157,7 @@ namespace radial_menus
                     }
                 }
 
-                m_lastWrite = writeTest;
+                m_lastWrite = lastWrite;
                 m_menuCfg.CurrentMenu = data;
                 m_menuCfg.OnMenuCfgChanged(new MenuCfgChangedEventArgs(m_menuCfg));
             }
