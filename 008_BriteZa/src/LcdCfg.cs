@@ -889,7 +889,7 @@ namespace briteza
       public XmlReader(string filename)
       {
         // MinValue never matches a real file time, so the first read always parses.
-        m_lastWrite = new DateTime(DateTime.MinValue.Ticks);
+        m_lastWrite = DateTime.MinValue;
         m_filename = filename;
       }
 
@@ -901,9 +901,9 @@ namespace briteza
         {
           // A missing file gives a fixed placeholder time and no exception. That time is cached
           // only after a successful parse, so an unchanged time means the file is skipped.
-          DateTime writeTest = File.GetLastWriteTimeUtc(m_filename);
+          DateTime lastWrite = File.GetLastWriteTimeUtc(m_filename);
           // An unchanged time stamp returns null data, so Read() does not raise a change event.
-          if (writeTest == m_lastWrite)
+          if (lastWrite == m_lastWrite)
           {
             return;
           }
@@ -949,7 +949,7 @@ namespace briteza
           }
 
           // Updated only after a full parse, so a failed attempt is retried on the next change.
-          m_lastWrite = writeTest;
+          m_lastWrite = lastWrite;
         }
         catch (IOException)
         {

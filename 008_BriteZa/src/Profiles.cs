@@ -155,9 +155,8 @@ namespace BriteZa
 
     public ButtonData Button(string vkey)
     {
-      // TryGetValue writes null on a miss, so this returns null for an unknown key, not the new
-      // instance.
-      ButtonData button = new ButtonData();
+      // TryGetValue writes null on a miss, so this returns null for an unknown key.
+      ButtonData button;
       buttons.TryGetValue(vkey, out button);
       return button;
     }
@@ -268,13 +267,13 @@ namespace BriteZa
       // Suppressed until EnableRaisingEvents is set, even with subscribers present.
       if (!EnableRaisingEvents) return;
 
-      EventHandler statedChanged = this.stateChanged;
-      if (statedChanged != null)
+      EventHandler handler = this.stateChanged;
+      if (handler != null)
       {
         // Invoke is synchronous. The raising thread blocks until the handler has run on the
         // dispatcher thread.
         this.dispatcher.Invoke(
-            (Action)(() => statedChanged(this, args)));
+            (Action)(() => handler(this, args)));
       }
     }
 

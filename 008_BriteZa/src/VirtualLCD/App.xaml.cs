@@ -76,7 +76,6 @@ namespace BriteZa.VirtualLCD
             {
                 if (CommandlineArgs[i].StartsWith(s_port, StringComparison.OrdinalIgnoreCase))
                 {
-                    int begin = CommandlineArgs[i].Substring(s_port.Length).LastIndexOf('\\') + 1;
                     continue;
                 }
 
@@ -193,16 +192,16 @@ namespace BriteZa.VirtualLCD
             {
                 if (actiontype == ActionType.Show)
                 {
-                    NativeMethods.PostMessage(hwnd, (NativeMethods.WindowMessages)wm_ShowWindow, (IntPtr)pid, (IntPtr)0);
+                    NativeMethods.PostMessage(hwnd, (NativeMethods.WindowMessages)wm_ShowWindow, (IntPtr)pid, IntPtr.Zero);
                 }
                 else if (actiontype == ActionType.Hide)
                 {
-                    NativeMethods.PostMessage(hwnd, (NativeMethods.WindowMessages)wm_HideWindow, (IntPtr)pid, (IntPtr)0);
+                    NativeMethods.PostMessage(hwnd, (NativeMethods.WindowMessages)wm_HideWindow, (IntPtr)pid, IntPtr.Zero);
 
                 }
                 else if (actiontype == ActionType.Toggle)
                 {
-                    NativeMethods.PostMessage(hwnd, (NativeMethods.WindowMessages)wm_ToggleWindow, (IntPtr)pid, (IntPtr)0);
+                    NativeMethods.PostMessage(hwnd, (NativeMethods.WindowMessages)wm_ToggleWindow, (IntPtr)pid, IntPtr.Zero);
                 }
             };
             // The host posts once it is idle: by then its window has hooked the messages and the
@@ -405,8 +404,7 @@ namespace BriteZa.VirtualLCD
             // type.
             using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(source))
             {
-                BitmapSource origout = bitmap.ToBitmapSource();
-                return origout;
+                return bitmap.ToBitmapSource();
             }
         }
 
@@ -470,8 +468,7 @@ namespace BriteZa.VirtualLCD
             }
 
             // A failed conversion still returns an Image, but with a null source.
-            Image origout = new Image { Source = bs };
-            return origout;
+            return new Image { Source = bs };
         }
     }
 }

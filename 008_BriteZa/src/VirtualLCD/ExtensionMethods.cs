@@ -34,12 +34,12 @@ namespace BriteZa.VirtualLCD
             {
                 try
                 {
-                    HeadUpDisplay huw = d[key];
+                    HeadUpDisplay hud = d[key];
                     // The slot is cleared before Close so that nothing reading the map during
                     // Close finds a closing window; a failure on one key does not stop the rest.
                     d[key] = null;
-                    if (huw != null) huw.Close();
-                    huw = null;
+                    if (hud != null) hud.Close();
+                    hud = null;
                 }
                 catch { }
             }

@@ -118,7 +118,6 @@ namespace BriteZa.VirtualLCD
             HwndSource source = PresentationSource.FromVisual(this) as HwndSource;
             if (source != null)
             {
-                IntPtr handle = source.Handle;
                 this.Visibility = Visibility.Hidden;
             }
         }
@@ -143,7 +142,7 @@ namespace BriteZa.VirtualLCD
             var extstyle = (NativeMethods.WindowExStyles)NativeMethods.GetWindowLong(helper.Handle, NativeMethods.GWL_EXSTYLE);
             // Adds WS_EX_NOACTIVATE so showing the panel does not take focus from the application
             // in use.
-            NativeMethods.SetWindowLong(helper.Handle, NativeMethods.GWL_EXSTYLE, (int)extstyle | 0x08000000);
+            NativeMethods.SetWindowLong(helper.Handle, NativeMethods.GWL_EXSTYLE, (int)(extstyle | NativeMethods.WindowExStyles.WS_EX_NOACTIVATE));
 
             // Created only to get a handle; it stays hidden until asked to show.
             base.Hide();
@@ -223,9 +222,9 @@ namespace BriteZa.VirtualLCD
                 }
             }
 
-            var ti = new Point(this.Left, this.Top);
-            var tp = this.PointToScreen(new Point(0, 0));
-            var point = new System.Drawing.Point((int)tp.X, (int)tp.Y);
+            var position = new Point(this.Left, this.Top);
+            var origin = this.PointToScreen(new Point(0, 0));
+            var point = new System.Drawing.Point((int)origin.X, (int)origin.Y);
             System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.FromPoint(point);
             var area = screen.WorkingArea;
             if (area.IsEmpty)
@@ -243,23 +242,23 @@ namespace BriteZa.VirtualLCD
                 while (area.Top > point.Y) point.Y += area.Height;
                 while (area.Bottom < point.Y) point.Y -= area.Height;
             }
-            tp.X = point.X;
-            tp.Y = point.Y;
-            ti += (Vector)this.PointFromScreen(tp);
-            this.Left = ti.X;
-            this.Top = ti.Y;
+            origin.X = point.X;
+            origin.Y = point.Y;
+            position += (Vector)this.PointFromScreen(origin);
+            this.Left = position.X;
+            this.Top = position.Y;
 
             var r = screen.Bounds;
-            var br = this.PointFromScreen(new Point(r.Right, r.Bottom));
+            var bottomRight = this.PointFromScreen(new Point(r.Right, r.Bottom));
             // Moves the panel left or up so its bottom-right corner stays inside the screen
             // bounds.
-            if (this.ActualWidth > br.X)
-                ti.X -= (this.ActualWidth - br.X);
-            if (this.ActualHeight > br.Y)
-                ti.Y -= (this.ActualHeight - br.Y);
+            if (this.ActualWidth > bottomRight.X)
+                position.X -= (this.ActualWidth - bottomRight.X);
+            if (this.ActualHeight > bottomRight.Y)
+                position.Y -= (this.ActualHeight - bottomRight.Y);
 
-            this.Left = ti.X;
-            this.Top = ti.Y;
+            this.Left = position.X;
+            this.Top = position.Y;
         }
 
         private void LcdcfgObserver_LcdCfgChanged(object sender, LcdCfgChangedEventArgs e)

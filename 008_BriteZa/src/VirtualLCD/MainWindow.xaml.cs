@@ -20,7 +20,7 @@ namespace BriteZa.VirtualLCD
         /// Boxed flag so Interlocked.Exchange can make Dispose run its body once, even if it races
         /// the finalizer.
         /// </summary>
-        private object disposed = (object)false;
+        private object disposed = false;
 
         private Dictionary<int, HeadUpDisplay> huds = new Dictionary<int, HeadUpDisplay>();
         private Dictionary<int, HeadUpDisplay> vlcds = new Dictionary<int, HeadUpDisplay>();
@@ -83,7 +83,7 @@ namespace BriteZa.VirtualLCD
             var extstyle = (NativeMethods.WindowExStyles)NativeMethods.GetWindowLong(helper.Handle, NativeMethods.GWL_EXSTYLE);
             // WS_EX_NOACTIVATE, as on the panels; this window is hidden and exists only to receive
             // messages.
-            NativeMethods.SetWindowLong(helper.Handle, NativeMethods.GWL_EXSTYLE, (int)extstyle | 0x08000000);
+            NativeMethods.SetWindowLong(helper.Handle, NativeMethods.GWL_EXSTYLE, (int)(extstyle | NativeMethods.WindowExStyles.WS_EX_NOACTIVATE));
 
             Hide();
 
@@ -112,13 +112,13 @@ namespace BriteZa.VirtualLCD
                     hud = null;
                 }
             }
-            HeadUpDisplay cldsp = null;
-            if (vlcds.TryGetValue(pid, out cldsp))
+            HeadUpDisplay lcd = null;
+            if (vlcds.TryGetValue(pid, out lcd))
             {
                 vlcds[pid] = null;
-                if (cldsp != null)
+                if (lcd != null)
                 {
-                    cldsp.Close();
+                    lcd.Close();
                 }
             }
 
@@ -137,9 +137,9 @@ namespace BriteZa.VirtualLCD
                 // in huds and controlled by messages.
                 case 50739:
                     {
-                        cldsp = new SP3LCD();
-                        vlcds[pid] = cldsp;
-                        cldsp.Show();
+                        lcd = new SP3LCD();
+                        vlcds[pid] = lcd;
+                        lcd.Show();
                         hud = new SP3OSD();
                         huds[pid] = hud;
                         hud.Show();
@@ -163,10 +163,10 @@ namespace BriteZa.VirtualLCD
             if (msg != App.wm_ShowWindow && msg != App.wm_HideWindow && msg != App.wm_ToggleWindow) return IntPtr.Zero;
 
             int pid = wParam.ToInt32();
-            HeadUpDisplay hupw;
-            huds.TryGetValue(pid, out hupw);
+            HeadUpDisplay hud;
+            huds.TryGetValue(pid, out hud);
             // A panel created here hides itself when loaded, so the message is posted again once idle.
-            if (hupw == null)
+            if (hud == null)
             {
                 if (CreateVirtualLCD(pid) != null)
                     Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ApplicationIdle, new Action(() =>
@@ -175,17 +175,17 @@ namespace BriteZa.VirtualLCD
             }
 
             if (msg == App.wm_ShowWindow)
-                hupw.Show();
+                hud.Show();
             else if (msg == App.wm_HideWindow)
-                hupw.Hide();
+                hud.Hide();
             else if (msg == App.wm_ToggleWindow)
             {
                 // A window still fading out counts as hidden, so toggling during the fade brings
                 // it back.
-                if (hupw.IsVisible && !hupw.Hiding)
-                    hupw.Hide();
+                if (hud.IsVisible && !hud.Hiding)
+                    hud.Hide();
                 else
-                    hupw.Show();
+                    hud.Show();
             }
 
             return IntPtr.Zero;

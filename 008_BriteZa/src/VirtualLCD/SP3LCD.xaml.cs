@@ -170,14 +170,14 @@ namespace BriteZa.VirtualLCD
                 var layoutChanged = this.UpdateLayout(sp3);
 
                 this.UpdateKeyState(sp3);
-                var chanell = this.GetKeyDown();
+                var keyDown = this.GetKeyDown();
                 // A key that went down is written as its press frames followed by its release
                 // frames, as a content change writes its zoom frames.
-                if (!this.IsEmpty() && chanell != null)
+                if (!this.IsEmpty() && keyDown != null)
                 {
                     this.timer.Stop();
                     this.WriteTo(this.stream = new MemoryStream(),
-                        this.CreateButtonPressAnimation(chanell, true).Concat(this.CreateButtonPressAnimation(chanell, false)).ToArray());
+                        this.CreateButtonPressAnimation(keyDown, true).Concat(this.CreateButtonPressAnimation(keyDown, false)).ToArray());
                     this.WriteFile();
                 }
                 // A changed layout is only rendered once there is something to show; an empty
@@ -425,9 +425,8 @@ namespace BriteZa.VirtualLCD
                 // Rewinding is required: WriteFile only writes a stream whose Position is 0.
                 stream.Position = 0;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string s = ex.Message;
                 throw;
             }
         }
@@ -571,10 +570,9 @@ namespace BriteZa.VirtualLCD
             }
         }
 
-        private System.Drawing.Bitmap ConvertToInvertedBitmap(BitmapSource source)
+        private System.Drawing.Bitmap ConvertToBitmap(BitmapSource source)
         {            
-            BitmapSource invertedBMP = source;
-            System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(invertedBMP.PixelWidth, invertedBMP.PixelHeight, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+            System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(source.PixelWidth, source.PixelHeight, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
             // The 24-bit bitmap is locked as 32-bit ARGB so the stride and layout match the 32-bit
             // pixels that RenderTargetBitmap produces with PixelFormats.Default. At 320 px the
             // stride is 1280 bytes.
@@ -583,7 +581,7 @@ namespace BriteZa.VirtualLCD
                 System.Drawing.Imaging.ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 
             // Int32Rect.Empty copies the whole source.
-            invertedBMP.CopyPixels(Int32Rect.Empty, data.Scan0, data.Height * data.Stride, data.Stride);
+            source.CopyPixels(Int32Rect.Empty, data.Scan0, data.Height * data.Stride, data.Stride);
             bitmap.UnlockBits(data);
             return bitmap;
         }
@@ -614,12 +612,11 @@ namespace BriteZa.VirtualLCD
 
                 RenderTargetBitmap bitmap = new RenderTargetBitmap(width, height, Dpi, Dpi, PixelFormats.Default);
                 bitmap.Render(this.sp3_image_source);
-                images[0] = ConvertToInvertedBitmap(bitmap);
+                images[0] = ConvertToBitmap(bitmap);
                 
             }
-            catch (Exception exp)
+            catch (Exception)
             {
-                string s = exp.Message;
                 throw;
             }
 
@@ -634,7 +631,7 @@ namespace BriteZa.VirtualLCD
             {
                 Control control = this.controls.First(control_ => control_.Key == key);
 
-                SolidColorBrush brush = new SolidColorBrush();
+                SolidColorBrush brush;
                 int frames;
                 if (press)
                 {
@@ -678,12 +675,11 @@ namespace BriteZa.VirtualLCD
                     this.sp3_image_source.Arrange(rect);
                     this.sp3_image_source.UpdateLayout();                    
                     bitmap.Render(this.sp3_image_source);
-                    images[i] = ConvertToInvertedBitmap(bitmap);                    
+                    images[i] = ConvertToBitmap(bitmap);                    
                 }
             }
-            catch (Exception exp)
+            catch (Exception)
             {
-                string s = exp.Message;
                 throw;
             }
 
@@ -747,7 +743,7 @@ namespace BriteZa.VirtualLCD
                     this.sp3_image_source.Arrange(rect);
                     this.sp3_image_source.UpdateLayout();
                     bitmap.Render(this.sp3_image_source);
-                    images[i] = ConvertToInvertedBitmap(bitmap);
+                    images[i] = ConvertToBitmap(bitmap);
                 }
 
                 // Transforms are reset so later plain renders show every key at full size.
@@ -758,9 +754,8 @@ namespace BriteZa.VirtualLCD
                 }
 
             }
-            catch (Exception exp)
+            catch (Exception)
             {
-                string s = exp.Message;
                 throw;
             }
 

@@ -100,10 +100,10 @@ namespace BriteZa.VirtualLCD
         /// </summary>
         internal void SetControlContent(ProfileData sp3)
         {
-            foreach (var trc in m_controls)
+            foreach (var ctrl in m_controls)
             {
-                trc.image.Source = ImageConvertor.ToBitmapSource(sp3.Image(trc.key));
-                trc.text.Text = sp3.Text(trc.key);
+                ctrl.image.Source = ImageConvertor.ToBitmapSource(sp3.Image(ctrl.key));
+                ctrl.text.Text = sp3.Text(ctrl.key);
     
             }
         }
@@ -136,12 +136,12 @@ namespace BriteZa.VirtualLCD
 					image.Source = tempicon;
 				}
 			}
-			catch (OutOfMemoryException mem) // 8 bit images and lower are not supported by wpf Image
+			catch (OutOfMemoryException exception) // 8 bit images and lower are not supported by wpf Image
 			{
-                briteza.Log.Message("Error loading image " + path.OriginalString + ":" + mem.Message + ": 8 bit and lower  images are not support", false);
+                briteza.Log.Message("Error loading image " + path.OriginalString + ":" + exception.Message + ": 8 bit and lower  images are not support", false);
             
             }
-            catch (NotSupportedException upsss)
+            catch (NotSupportedException)
             {
 
                 // fall back to the icon associated with the file
@@ -183,9 +183,9 @@ namespace BriteZa.VirtualLCD
                 }
 
             }
-            catch (Exception upss)
+            catch (Exception exception)
             {
-                briteza.Log.Message("Error loading image " + path.OriginalString + ": " + upss.Message, false);
+                briteza.Log.Message("Error loading image " + path.OriginalString + ": " + exception.Message, false);
 
             }
 
