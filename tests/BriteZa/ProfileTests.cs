@@ -16,7 +16,7 @@ namespace Tests.BriteZa
         {
             string dir = Path.Combine(TestEnv.Root, Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
-            File.Copy(Path.Combine(TestEnv.Repo, "tests", "008_BriteZa", "icon32.png"), Path.Combine(dir, "icon32.png"));
+            File.Copy(Path.Combine(TestEnv.Repo, "tests", "BriteZa", "icon32.png"), Path.Combine(dir, "icon32.png"));
             data = Path.Combine(dir, "profiles.xml");
             Write("Editor");
             Environment.SetEnvironmentVariable("BRITEZA_PROFILES", data);

@@ -9,7 +9,7 @@ namespace Tests.BriteZa
     /// <summary>Reading lcdcfg.xml, and the Observer that rereads it on change.</summary>
     public class LcdCfgTests
     {
-        static readonly string Shipped = Path.Combine(TestEnv.Repo, "008_BriteZa", "lcdcfg.xml");
+        static readonly string Shipped = Path.Combine(TestEnv.Repo, "BriteZa.VirtualLCD", "lcdcfg.xml");
 
         static LcdCfg ReadFile(string file)
         {
