@@ -430,7 +430,7 @@ namespace _3DDemo
             this.buttonPanUDDetail.BackColor = System.Drawing.SystemColors.Control;
             this.buttonPanUDDetail.Name = "buttonPanUDDetail";
             this.buttonPanUDDetail.UseVisualStyleBackColor = false;
-            this.buttonPanUDDetail.Click += new System.EventHandler(this.linkDetails_LinkClicked);
+            this.buttonPanUDDetail.Click += new System.EventHandler(this.buttonDetail_Click);
             // 
             // pictureBox9
             // 
@@ -471,7 +471,7 @@ namespace _3DDemo
             this.buttonPanLRDetail.BackColor = System.Drawing.SystemColors.Control;
             this.buttonPanLRDetail.Name = "buttonPanLRDetail";
             this.buttonPanLRDetail.UseVisualStyleBackColor = false;
-            this.buttonPanLRDetail.Click += new System.EventHandler(this.linkDetails_LinkClicked);
+            this.buttonPanLRDetail.Click += new System.EventHandler(this.buttonDetail_Click);
             // 
             // pictureBox13
             // 
@@ -512,7 +512,7 @@ namespace _3DDemo
             this.buttonZoomDetail.BackColor = System.Drawing.SystemColors.Control;
             this.buttonZoomDetail.Name = "buttonZoomDetail";
             this.buttonZoomDetail.UseVisualStyleBackColor = false;
-            this.buttonZoomDetail.Click += new System.EventHandler(this.linkDetails_LinkClicked);
+            this.buttonZoomDetail.Click += new System.EventHandler(this.buttonDetail_Click);
             // 
             // pictureBox14
             // 
@@ -553,7 +553,7 @@ namespace _3DDemo
             this.buttonRotYDetail.BackColor = System.Drawing.SystemColors.Control;
             this.buttonRotYDetail.Name = "buttonRotYDetail";
             this.buttonRotYDetail.UseVisualStyleBackColor = false;
-            this.buttonRotYDetail.Click += new System.EventHandler(this.linkDetails_LinkClicked);
+            this.buttonRotYDetail.Click += new System.EventHandler(this.buttonDetail_Click);
             // 
             // pictureBox15
             // 
@@ -594,7 +594,7 @@ namespace _3DDemo
             this.buttonRotXDetail.BackColor = System.Drawing.SystemColors.Control;
             this.buttonRotXDetail.Name = "buttonRotXDetail";
             this.buttonRotXDetail.UseVisualStyleBackColor = false;
-            this.buttonRotXDetail.Click += new System.EventHandler(this.linkDetails_LinkClicked);
+            this.buttonRotXDetail.Click += new System.EventHandler(this.buttonDetail_Click);
             // 
             // pictureBox16
             // 
@@ -635,7 +635,7 @@ namespace _3DDemo
             this.buttonRotZDetail.BackColor = System.Drawing.SystemColors.Control;
             this.buttonRotZDetail.Name = "buttonRotZDetail";
             this.buttonRotZDetail.UseVisualStyleBackColor = false;
-            this.buttonRotZDetail.Click += new System.EventHandler(this.linkDetails_LinkClicked);
+            this.buttonRotZDetail.Click += new System.EventHandler(this.buttonDetail_Click);
             // 
             // pictureBox17
             // 
@@ -686,7 +686,7 @@ namespace _3DDemo
             this.buttonAllActiveDetail.BackColor = System.Drawing.SystemColors.Control;
             this.buttonAllActiveDetail.Name = "buttonAllActiveDetail";
             this.buttonAllActiveDetail.UseVisualStyleBackColor = false;
-            this.buttonAllActiveDetail.Click += new System.EventHandler(this.linkDetails_LinkClicked);
+            this.buttonAllActiveDetail.Click += new System.EventHandler(this.buttonDetail_Click);
             // 
             // pictureBox18
             // 
@@ -729,7 +729,7 @@ namespace _3DDemo
             this.buttonFinishDetail.BackColor = System.Drawing.SystemColors.Control;
             this.buttonFinishDetail.Name = "buttonFinishDetail";
             this.buttonFinishDetail.UseVisualStyleBackColor = false;
-            this.buttonFinishDetail.Click += new System.EventHandler(this.linkDetails_LinkClicked);
+            this.buttonFinishDetail.Click += new System.EventHandler(this.buttonDetail_Click);
             // 
             // pictureBox8
             // 
@@ -1765,7 +1765,7 @@ namespace _3DDemo
             }
         }
        
-        private void linkDetails_LinkClicked(object sender, System.EventArgs e)
+        private void buttonDetail_Click(object sender, System.EventArgs e)
         {
             Form frm = null;
 
